@@ -1,0 +1,9 @@
+namespace GartaRa.SnmpService.AutoUpdates
+{
+	public interface IAutoUpdateManager
+	{
+        void Start();
+        void Stop();
+		bool IsRunning { get; }
+	}
+}

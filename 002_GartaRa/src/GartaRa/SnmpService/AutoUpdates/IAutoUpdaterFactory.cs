@@ -1,0 +1,7 @@
+namespace GartaRa.SnmpService.AutoUpdates
+{
+	public interface IAutoUpdaterFactory
+	{
+		GartaRa.AutoUpdater.AutoUpdater CreateAutoUpdater();
+	}
+}

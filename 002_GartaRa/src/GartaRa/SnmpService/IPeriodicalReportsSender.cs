@@ -1,0 +1,8 @@
+namespace GartaRa.SnmpService
+{
+	public interface IPeriodicalReportsSender
+	{
+		void Start();
+		void Stop();
+	}
+}

@@ -1,0 +1,7 @@
+namespace GartaRa.SnmpService.Manager
+{
+	public interface IModelDescriptorResolver
+	{
+		ModelDescriptor Resolve(SnmpCredentials printerCredentials);
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+using Server.Data;
+
+namespace GartaRa.SnmpService.Manager
+{
+	public interface IPeriodicScheduleTimeCalculator
+	{
+		DateTime? GetNextTime(IPeriodicScheduleConfig config, DateTime? dateFrom);
+	}
+}

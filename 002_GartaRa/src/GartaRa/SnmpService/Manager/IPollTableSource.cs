@@ -1,0 +1,9 @@
+using System;
+
+namespace GartaRa.SnmpService.Manager
+{
+	public interface IPollTableSource
+	{
+		PollTable GetPollTableFor(ModelDescriptor modelDescriptor, string agentVersion, Guid dataCollectorId);
+	}
+}

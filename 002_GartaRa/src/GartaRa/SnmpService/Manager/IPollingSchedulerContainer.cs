@@ -1,0 +1,7 @@
+namespace GartaRa.SnmpService.Manager
+{
+	public interface IPollingSchedulerContainer
+	{
+		IPollingScheduler GetCurrent();
+	}
+}

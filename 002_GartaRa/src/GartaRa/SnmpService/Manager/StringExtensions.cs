@@ -1,0 +1,15 @@
+using System.Text.RegularExpressions;
+
+namespace GartaRa.SnmpService.Manager
+{
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// Each char above U+007F becomes one copy of replace; surrogate pairs become two.
+        /// </summary>
+        public static string ToASCII(this string s, string replace)
+        {
+            return Regex.Replace(s, @"[^\u0000-\u007F]", replace);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Server.Data
+{
+    /// <summary>
+    /// The values are not consecutive. Casting any other integer gives an unnamed value.
+    /// </summary>
+    public enum ThroughputUsage
+    {
+        Minimal = 0,
+        Low = 1,
+        Medium = 5,
+        High = 10
+    }
+}
