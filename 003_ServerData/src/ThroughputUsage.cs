@@ -8,6 +8,10 @@ namespace Server.Data
         Minimal = 0,
         Low = 1,
         Medium = 5,
-        High = 10
+        High = 10,
+        /// <summary>
+        /// Appended for the agent's 20-thread setting; no earlier name means the same.
+        /// </summary>
+        VeryHigh = 20
     }
 }

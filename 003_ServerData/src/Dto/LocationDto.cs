@@ -178,7 +178,7 @@ namespace Server.Data.Dto
             this.EnableSnmp3 = l.EnableSnmp3;
             this.UsmUsername = l.UsmUsername;
             this.UsmPasswordHash = l.UsmPasswordHash;
-            this.UsmPasswordSalt = l.UsmPasswordHash;
+            this.UsmPasswordSalt = l.UsmPasswordSalt;
             this.UsmPrivPasswordSalt = l.UsmPrivPasswordSalt;
             this.UsmAuthPasswordSalt = l.UsmAuthPasswordSalt;
             this.ContextName = l.ContextName;

@@ -156,7 +156,26 @@ namespace Server.Data.PollTasks
         /// Last member, with value 132. A new member added here gets 133 and leaves every existing
         /// value unchanged.
         /// </summary>
-        A3TotalColor
+        A3TotalColor,
+        /// <summary>
+        /// Names the agent's poll queries accept that have no earlier counterpart. Appended here
+        /// so no existing value changes. Each of these has a no-op setter.
+        /// </summary>
+        DeviceId, // 133
+        Status,
+        TotalReceiveSMB,
+        RecieveSMBBlackAndWhite,
+        ReceiveSMBColor,
+        Life,
+        MaintenanceCountA3,
+        MaintenanceCountPrints,
+        MaintenanceCountDeveloperUnit,
+        MaintenanceCopiesCount,
+        MaintenanceCopiesCountA3,
+        MaintenanceFaxForwardCount,
+        MaintenanceFaxTxCount,
+        MaintenanceNetworkScanCount,
+        MaintenanceUsbMemoryScanCount
     }
 
 }

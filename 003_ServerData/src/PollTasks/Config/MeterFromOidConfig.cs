@@ -39,8 +39,8 @@ namespace Server.Data.PollTasks.Config
         public bool IncludeInTotals 
         { 
             get { 
-                var field = Get(nameof(IncludeInTotals)); 
-                return  field != null && field.Value == bool.TrueString; 
+                var includeField = Get(nameof(IncludeInTotals)); 
+                return  includeField != null && includeField.Value == bool.TrueString; 
             } set => GetExisting(nameof(IncludeInTotals)).Value = value ? bool.TrueString : bool.FalseString; }
     }
 }

@@ -37,12 +37,12 @@ namespace GartaRa.SnmpService.Manager
         /// </summary>
         public IEnumerable<PollTaskDefinition> UserTasks
         {
-            get { return _fieldsToPoll.Where(d => d.Type != PollTaskType.Force && d.Type != PollTaskType.ModifyValue); }
+            get { return _fieldsToPoll.Where(d => d.Type != PollTaskType.ForceValue && d.Type != PollTaskType.ModifyValue); }
         }
 
         public IEnumerable<PollTaskDefinition> ForceTasks
         {
-            get { return _fieldsToPoll.Where(d => d.Type == PollTaskType.Force); }
+            get { return _fieldsToPoll.Where(d => d.Type == PollTaskType.ForceValue); }
         }
 
         public IEnumerable<PollTaskDefinition> ModifyValueTasks

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using GartaRa.Data.CollectedData;
 using GartaRa.Data.Remote;
 using GartaRa.SnmpService.Manager.Polling;
-using GartaRa.SnmpService.Manager.Polling.PrinterSnmpQuery;
+using static GartaRa.SnmpService.Manager.Polling.PrinterSnmpQuery;
 using GartaRa.SnmpService.Manager.Polling.Queries;
 using GartaRa.SnmpService.Manager.Profiler;
 using GartaRa.SnmpService.Manager.Tasks;
@@ -15,7 +15,6 @@ using log4net;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
 using Server.Data;
-using Server.Data.Extensions;
 
 namespace GartaRa.SnmpService.Manager
 {
@@ -357,7 +356,7 @@ namespace GartaRa.SnmpService.Manager
         }
 
         /// <summary>
-        /// Maps throughput usage to a thread count: Light 1, Medium 4, High 10, VeryHigh 20. Any
+        /// Maps throughput usage to a thread count: Low 1, Medium 4, High 10, VeryHigh 20. Any
         /// other value uses 10.
         /// </summary>
         private ThreadedTasklist GetThreadedTasksList()
@@ -366,7 +365,7 @@ namespace GartaRa.SnmpService.Manager
 
             switch (_pollingConfiguration.GetThroughputUsage())
             {
-                case ThroughputUsage.Light:
+                case ThroughputUsage.Low:
                     NumberOfThreads = 1;
                     break;
                 case ThroughputUsage.Medium:

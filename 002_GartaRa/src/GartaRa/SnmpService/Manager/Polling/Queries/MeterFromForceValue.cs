@@ -71,7 +71,7 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
             switch (meter)
             {
                 //device
-                case PrinterMeter.Color:
+                case PrinterMeter.IsColor:
                     return (PrinterPollResult p, string m) => { p.IsColor = ReadBool(m); };
                 case PrinterMeter.Status:
                     // Status has an empty setter: the result is left unchanged, yet Update still
@@ -83,11 +83,11 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
                     return (PrinterPollResult p, string m) => { p.Location = m; };
 
                 //counters
-                case PrinterMeter.Print:
+                case PrinterMeter.PrintTotal:
                     return (PrinterPollResult p, string m) => { p.PrintTotal = ReadNumber(m); };
-                case PrinterMeter.PrintBwInSheets:
+                case PrinterMeter.BwTotal:
                     return (PrinterPollResult p, string m) => { p.BwTotal = ReadNumber(m); };
-                case PrinterMeter.PrintColorInSheets:
+                case PrinterMeter.ColorTotal:
                     return (PrinterPollResult p, string m) => { p.ColorTotal = ReadNumber(m); };
                 case PrinterMeter.PrintColor:
                     return (PrinterPollResult p, string m) => { p.PrintColor = ReadNumber(m); };
@@ -101,28 +101,28 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
                     return (PrinterPollResult p, string m) => { p.PrintColorLevel3 = ReadNumber(m); };
                 case PrinterMeter.PrintImpressionsTotal:
                     return (PrinterPollResult p, string m) => { p.PrintImpressionsTotal = ReadNumber(m); };
-                case PrinterMeter.PrintTotalInSheets:
+                case PrinterMeter.PrintColorTotal:
                     return (PrinterPollResult p, string m) => { p.PrintColorTotal = ReadNumber(m); };
-                case PrinterMeter.PrintTotal:
+                case PrinterMeter.PrintBwTotal:
                     return (PrinterPollResult p, string m) => { p.PrintBwTotal = ReadNumber(m); };
                 case PrinterMeter.PrintBw:
                     return (PrinterPollResult p, string m) => { p.PrintBw = ReadNumber(m); };
 
-                case PrinterMeter.Copy:
+                case PrinterMeter.CopyTotal:
                     return (PrinterPollResult p, string m) => { p.CopyTotal = ReadNumber(m); };
                 case PrinterMeter.CopyColor:
                     return (PrinterPollResult p, string m) => { p.CopyColor = ReadNumber(m); };
                 case PrinterMeter.CopyBw:
                     return (PrinterPollResult p, string m) => { p.CopyBw = ReadNumber(m); };
 
-                case PrinterMeter.Fax:
+                case PrinterMeter.FaxTotal:
                     return (PrinterPollResult p, string m) => { p.FaxTotal = ReadNumber(m); };
                 case PrinterMeter.FaxColor:
                     return (PrinterPollResult p, string m) => { p.FaxColor = ReadNumber(m); };
                 case PrinterMeter.FaxBw:
                     return (PrinterPollResult p, string m) => { p.FaxBw = ReadNumber(m); };
 
-                case PrinterMeter.Scan:
+                case PrinterMeter.ScanTotal:
                     return (PrinterPollResult p, string m) => { p.ScanTotal = ReadNumber(m); };
                 case PrinterMeter.ScanColor:
                     return (PrinterPollResult p, string m) => { p.ScanColor = ReadNumber(m); };
@@ -167,27 +167,27 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
                     return (PrinterPollResult p, string m) => { p.A3CopyBw = ReadNumber(m); };
                 case PrinterMeter.A3CopyColor:
                     return (PrinterPollResult p, string m) => { p.A3CopyColor = ReadNumber(m); };
-                case PrinterMeter.A5Total:
+                case PrinterMeter.A5:
                     return (PrinterPollResult p, string m) => { p.A5Total = ReadNumber(m); };
                 case PrinterMeter.A5Bw:
                     return (PrinterPollResult p, string m) => { p.A5Bw = ReadNumber(m); };
                 case PrinterMeter.A5Color:
                     return (PrinterPollResult p, string m) => { p.A5Color = ReadNumber(m); };
-                case PrinterMeter.TonerMaxBlack:
+                case PrinterMeter.TonerMaxCapacityBlack:
                     return (PrinterPollResult p, string m) => { p.TonerMaxCapacityBlack = new MeterReading<int>(p.TonerMaxCapacityBlack.Id, null); };
-                case PrinterMeter.TonerMaxCyan:
+                case PrinterMeter.TonerMaxCapacityCyan:
                     return (PrinterPollResult p, string m) => { p.TonerMaxCapacityCyan = new MeterReading<int>(p.TonerMaxCapacityCyan.Id, null); };
-                case PrinterMeter.TonerMaxMagenta:
+                case PrinterMeter.TonerMaxCapacityMagenta:
                     return (PrinterPollResult p, string m) => { p.TonerMaxCapacityMagenta = new MeterReading<int>(p.TonerMaxCapacityMagenta.Id, null); };
-                case PrinterMeter.TonerMaxYellow:
+                case PrinterMeter.TonerMaxCapacityYellow:
                     return (PrinterPollResult p, string m) => { p.TonerMaxCapacityYellow = new MeterReading<int>(p.TonerMaxCapacityYellow.Id, null); };
-                case PrinterMeter.TonerPagesBlack:
+                case PrinterMeter.TonerRemainingPagesBlack:
                     return (PrinterPollResult p, string m) => { p.TonerRemainingPagesBlack = new MeterReading<int>(p.TonerRemainingPagesBlack.Id, null); };
-                case PrinterMeter.TonerPagesCyan:
+                case PrinterMeter.TonerRemainingPagesCyan:
                     return (PrinterPollResult p, string m) => { p.TonerRemainingPagesCyan = new MeterReading<int>(p.TonerRemainingPagesCyan.Id, null); };
-                case PrinterMeter.TonerPagesMagenta:
+                case PrinterMeter.TonerRemainingPagesMagenta:
                     return (PrinterPollResult p, string m) => { p.TonerRemainingPagesMagenta = new MeterReading<int>(p.TonerRemainingPagesMagenta.Id, null); };
-                case PrinterMeter.TonerPagesYellow:
+                case PrinterMeter.TonerRemainingPagesYellow:
                     return (PrinterPollResult p, string m) => { p.TonerRemainingPagesYellow = new MeterReading<int>(p.TonerRemainingPagesYellow.Id, null); };
                 case PrinterMeter.MacAddress:
                     // Unlike the numeric setters, conversion errors here are not swallowed.

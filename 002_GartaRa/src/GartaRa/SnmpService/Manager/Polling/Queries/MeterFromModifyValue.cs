@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using log4net;
 using GartaRa.Data.CollectedData;
-using GartaRa.Data.EventLogs;
 using Server.Data.PollTasks;
 using Server.Data.PollTasks.Config;
 
@@ -24,7 +23,7 @@ public class MeterFromModifyValue : IPollQuery
         _eventLog = eventLog;
         // Only meter tasks carry a ModifyValueConfig, so any other task type is rejected before
         // the config is read.
-        if (task.Type != PollTaskType.Meter)
+        if (task.Type != PollTaskType.ModifyValue)
         {
             throw new ArgumentException();
         }
@@ -66,29 +65,29 @@ public class MeterFromModifyValue : IPollQuery
     {
         switch (meter)
         {
-            case PrinterMeter.TotalPrints:
+            case PrinterMeter.PrintTotal:
                 return (p, m) => p.PrintTotal = ReadDivideBy(m, p.PrintTotal);
-            case PrinterMeter.TotalPrintColor:
+            case PrinterMeter.PrintColor:
                 return (p, m) => p.PrintColor = ReadDivideBy(m, p.PrintColor);
-            case PrinterMeter.TotalPrintMono:
+            case PrinterMeter.PrintBw:
                 return (p, m) => p.PrintBw = ReadDivideBy(m, p.PrintBw);
-            case PrinterMeter.TotalCopies:
+            case PrinterMeter.CopyTotal:
                 return (p, m) => p.CopyTotal = ReadDivideBy(m, p.CopyTotal);
             case PrinterMeter.CopyColor:
                 return (p, m) => p.CopyColor = ReadDivideBy(m, p.CopyColor);
-            case PrinterMeter.CopyBlackAndWhite:
+            case PrinterMeter.CopyBw:
                 return (p, m) => p.CopyBw = ReadDivideBy(m, p.CopyBw);
-            case PrinterMeter.TotalFax:
+            case PrinterMeter.FaxTotal:
                 return (p, m) => p.FaxTotal = ReadDivideBy(m, p.FaxTotal);
             case PrinterMeter.FaxColor:
                 return (p, m) => p.FaxColor = ReadDivideBy(m, p.FaxColor);
-            case PrinterMeter.FaxBlackAndWhite:
+            case PrinterMeter.FaxBw:
                 return (p, m) => p.FaxBw = ReadDivideBy(m, p.FaxBw);
-            case PrinterMeter.TotalScan:
+            case PrinterMeter.ScanTotal:
                 return (p, m) => p.ScanTotal = ReadDivideBy(m, p.ScanTotal);
             case PrinterMeter.ScanColor:
                 return (p, m) => p.ScanColor = ReadDivideBy(m, p.ScanColor);
-            case PrinterMeter.ScanBlackAndWhite:
+            case PrinterMeter.ScanBw:
                 return (p, m) => p.ScanBw = ReadDivideBy(m, p.ScanBw);
             case PrinterMeter.TotalReceiveSMB:
                 // Meters with a no-op setter leave the result unchanged, but Update still records
@@ -104,29 +103,29 @@ public class MeterFromModifyValue : IPollQuery
                 return (p, m) => p.LifeCountA4 = ReadDivideBy(m, p.LifeCountA4);
             case PrinterMeter.LifeCountA3:
                 return(p, m) => p.LifeCountA3 = ReadDivideBy(m, p.LifeCountA3);
-            case PrinterMeter.TotalPrintDuplex:
+            case PrinterMeter.DuplexTotal:
                 return (p, m) => p.DuplexTotal = ReadDivideBy(m, p.DuplexTotal);
-            case PrinterMeter.PrintDuplexBlackAndWhite:
+            case PrinterMeter.DuplexBw:
                 return (p, m) => p.DuplexBw = ReadDivideBy(m, p.DuplexBw);
-            case PrinterMeter.PrintDuplexColor:
+            case PrinterMeter.DuplexColor:
                 return (p, m) => p.DuplexColor = ReadDivideBy(m, p.DuplexColor);
-            case PrinterMeter.TotalA3Print:
+            case PrinterMeter.A3PrintTotal:
                 return (p, m) => p.A3PrintTotal = ReadDivideBy(m, p.A3PrintTotal);
-            case PrinterMeter.A3PrintsBlackAndWhite:
+            case PrinterMeter.A3PrintBw:
                 return (p, m) => p.A3PrintBw = ReadDivideBy(m, p.A3PrintBw);
-            case PrinterMeter.A3PrintsColor:
+            case PrinterMeter.A3PrintColor:
                 return (p, m) => p.A3PrintColor = ReadDivideBy(m, p.A3PrintColor);
-            case PrinterMeter.A3Copies:
+            case PrinterMeter.A3CopyTotal:
                 return (p, m) => p.A3CopyTotal = ReadDivideBy(m, p.A3CopyTotal);
-            case PrinterMeter.A3CopiesMono:
+            case PrinterMeter.A3CopyBw:
                 return (p, m) => p.A3CopyBw = ReadDivideBy(m, p.A3CopyBw);
-            case PrinterMeter.A3CopiesColor:
+            case PrinterMeter.A3CopyColor:
                 return (p, m) => p.A3CopyColor = ReadDivideBy(m, p.A3CopyColor);
-            case PrinterMeter.A5Print:
+            case PrinterMeter.A5:
                 return (p, m) => p.A5Total = ReadDivideBy(m, p.A5Total);
-            case PrinterMeter.A5PrintBlackAndWhite:
+            case PrinterMeter.A5Bw:
                 return (p, m) => p.A5Bw = ReadDivideBy(m, p.A5Bw);
-            case PrinterMeter.A5PrintColor:
+            case PrinterMeter.A5Color:
                 return (p, m) => p.A5Color = ReadDivideBy(m, p.A5Color);
             case PrinterMeter.MaintenanceCountA3:
                 return (p, m) => { };
@@ -146,9 +145,9 @@ public class MeterFromModifyValue : IPollQuery
                 return (p, m) => { };
             case PrinterMeter.MaintenanceUsbMemoryScanCount:
                 return (p, m) => { };
-            case PrinterMeter.ModifiedPagesCount:
+            case PrinterMeter.PageCount:
                 return (p, m) => p.PageCount = ReadDivideBy(m, p.PageCount);
-            case PrinterMeter.ModifiedPowerOnCount:
+            case PrinterMeter.PowerOnCount:
                 return (p, m) => p.PowerOnCount = ReadDivideBy(m, p.PowerOnCount);
             default:
                 // A no-op is returned instead of throwing, so an unhandled meter still constructs

@@ -1,10 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using GartaRa.Data.CollectedData;
-using GartaRa.SnmpService.SnmpUtils;
-using GartaRa.Utils;
-using GartaRa.Utils.Logging;
 using log4net;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
@@ -34,7 +34,7 @@ public class MeterFromMultiOidQuery : IPollQuery
     {
         // The config below is read as MeterFromMultiOidConfig, so only MeterFromMultiOid
         // definitions are accepted.
-        if (task.Type != PollTaskType.MeterFromMultiOid)
+        if (task.Type != PollTaskType.MeterFromMultiOidSum)
             throw new ArgumentException();
 
         _snmpQueryFactory = snmpQueryFactory;
@@ -198,7 +198,7 @@ public class MeterFromMultiOidQuery : IPollQuery
             case PrinterMeter.A3CopyColor:
                 return (PrinterPollResult p, ISnmpMessage m) => p.A3CopyColor =
                     p.A3CopyColor.GetValueOrDefault() + ReadNumber(m);
-            case PrinterMeter.A5Total:
+            case PrinterMeter.A5:
                 return (PrinterPollResult p, ISnmpMessage m) => p.A5Total =
                     p.A5Total.GetValueOrDefault() + ReadNumber(m);
             case PrinterMeter.A5Bw:

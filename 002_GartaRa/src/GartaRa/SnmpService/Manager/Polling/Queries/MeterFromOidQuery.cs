@@ -37,7 +37,7 @@ public class MeterFromOidQuery : IPollQuery {
         _eventLog = eventLog;
         // A task of any other type is rejected before its config is read, so GetConfig is never
         // asked for the wrong shape.
-        if (task.Type != PollTaskType.OidQuery) throw new ArgumentException();
+        if (task.Type != PollTaskType.MeterFromOid) throw new ArgumentException();
 
         var config = task.GetConfig<MeterFromOidConfig>();
         Oid = new ObjectIdentifier(config.Oid);
@@ -228,13 +228,13 @@ public class MeterFromOidQuery : IPollQuery {
                 return (p, m) => { p.ScanColor = ReadNumber(m); };
             case PrinterMeter.ScanBw:
                 return (p, m) => { p.ScanBw = ReadNumber(m); };
-            case PrinterMeter.TonerBlackLevel:
+            case PrinterMeter.TonerLevelBlack:
                 return (p, m) => { p.TonerLevelBlack = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerCyanLevel:
+            case PrinterMeter.TonerLevelCyan:
                 return (p, m) => { p.TonerLevelCyan = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerMagentaLevel:
+            case PrinterMeter.TonerLevelMagenta:
                 return (p, m) => { p.TonerLevelMagenta = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerYellowLevel:
+            case PrinterMeter.TonerLevelYellow:
                 return (p, m) => { p.TonerLevelYellow = ReadNumberMeterReading<int>(m); };
             case PrinterMeter.Name:
                 return (p, m) => { p.Name = ReadText(m); };
@@ -260,27 +260,27 @@ public class MeterFromOidQuery : IPollQuery {
                 return (p, m) => { p.A3CopyBw = ReadNumber(m); };
             case PrinterMeter.A3CopyColor:
                 return (p, m) => { p.A3CopyColor = ReadNumber(m); };
-            case PrinterMeter.A5Total:
+            case PrinterMeter.A5:
                 return (p, m) => { p.A5Total = ReadNumber(m); };
             case PrinterMeter.A5Bw:
                 return (p, m) => { p.A5Bw = ReadNumber(m); };
             case PrinterMeter.A5Color:
                 return (p, m) => { p.A5Color = ReadNumber(m); };
-            case PrinterMeter.TonerBlackMaxCapacity:
+            case PrinterMeter.TonerMaxCapacityBlack:
                 return (p, m) => { p.TonerMaxCapacityBlack = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerCyanMaxCapacity:
+            case PrinterMeter.TonerMaxCapacityCyan:
                 return (p, m) => { p.TonerMaxCapacityCyan = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerMagentaMaxCapacity:
+            case PrinterMeter.TonerMaxCapacityMagenta:
                 return (p, m) => { p.TonerMaxCapacityMagenta = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerYellowMaxCapacity:
+            case PrinterMeter.TonerMaxCapacityYellow:
                 return (p, m) => { p.TonerMaxCapacityYellow = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerBlackRemainingPages:
+            case PrinterMeter.TonerRemainingPagesBlack:
                 return (p, m) => { p.TonerRemainingPagesBlack = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerCyanRemainingPages:
+            case PrinterMeter.TonerRemainingPagesCyan:
                 return (p, m) => { p.TonerRemainingPagesCyan = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerMagentaRemainingPages:
+            case PrinterMeter.TonerRemainingPagesMagenta:
                 return (p, m) => { p.TonerRemainingPagesMagenta = ReadNumberMeterReading<int>(m); };
-            case PrinterMeter.TonerYellowRemainingPages:
+            case PrinterMeter.TonerRemainingPagesYellow:
                 return (p, m) => { p.TonerRemainingPagesYellow = ReadNumberMeterReading<int>(m); };
             case PrinterMeter.MacAddress:
                 return (p, m) => { p.MacAddress = ReadPhysicalAddress(m); };

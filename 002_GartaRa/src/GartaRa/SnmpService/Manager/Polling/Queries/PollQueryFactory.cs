@@ -1,5 +1,4 @@
 using System.Reflection;
-using GartaRa.SnmpService.Manager.Polling.OID;
 using Lextm.SharpSnmpLib;
 using Server.Data.PollTasks;
 using ILog = log4net.ILog;
@@ -20,15 +19,15 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
         {
             switch (definition.Type)
             {
-                case PollTaskType.FetchOic64:
+                case PollTaskType.MeterFromOid:
                     return new MeterFromOidQuery(snmpQueryFactory, eventLog, definition);
-                case PollTaskType.FetchMultipleOid:
+                case PollTaskType.MeterFromMultiOidSum:
                     return new MeterFromMultiOidQuery(snmpQueryFactory, eventLog, definition);
                 case PollTaskType.ForceValue:
                     return new MeterFromForceValue(eventLog, definition);
                 case PollTaskType.ModifyValue:
                     return new MeterFromModifyValue(eventLog, definition);
-                case PollTaskType.WalkOidTree:
+                case PollTaskType.FetchOidTree:
                     return new FetchOidTreeQuery(snmpChannelFactory, eventLog, definition);
                 // Unknown task types do not throw. They are logged and replaced by an EmptyQuery,
                 // so callers always get a non-null query.
