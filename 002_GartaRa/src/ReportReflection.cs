@@ -5,6 +5,7 @@ using pb = global::Google.Protobuf;
 using pbc = global::Google.Protobuf.Collections;
 using pbr = global::Google.Protobuf.Reflection;
 using scg = global::System.Collections.Generic;
+namespace GartaRa.SnmpService.SnmpReportDto {
 public static class ReportReflection {
   #region Descriptor
   public static pbr::FileDescriptor Descriptor {
@@ -51,12 +52,13 @@ public static class ReportReflection {
     descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
         new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, },
         new pbr::GeneratedClrTypeInfo(null, null, new pbr::GeneratedClrTypeInfo[] {
-          new pbr::GeneratedClrTypeInfo(typeof(global::Report), global::Report.Parser, new[]{ "Id", "LocationId", "AgentMacAddress", "AgentIpAddress", "AgentVersion", "ReportType", "ReportEndTime", "CLRVersion", "OperatingSystem", "InstalledNetFrameworks", "AutoUpdateEnabled", "IsStandalone", "UseSSL", "Mibs" }, new[]{ "AutoUpdateEnabled", "IsStandalone", "UseSSL" }, null, null, new pbr::GeneratedClrTypeInfo[] { new pbr::GeneratedClrTypeInfo(typeof(global::Report.Types.VariableDto), global::Report.Types.VariableDto.Parser, new[]{ "Oid", "Type", "Value", "Base64Value" }, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Report.Types.MibReportDto), global::Report.Types.MibReportDto.Parser, new[]{ "Id", "PollId", "SerialNumber", "MacAddress", "MacAddresses", "AccountId", "DataCollectorId", "StartedAt", "FinishedAt", "IsSuccess", "Errors", "Size", "IpAddress", "SysObjectId", "PrinterKey", "ModelName", "Community", "Mib" }, null, null, null, null)}),
-          new pbr::GeneratedClrTypeInfo(typeof(global::HelloReply), global::HelloReply.Parser, new[]{ "Message" }, null, null, null, null)
+          new pbr::GeneratedClrTypeInfo(typeof(global::GartaRa.SnmpService.SnmpReportDto.Report), global::GartaRa.SnmpService.SnmpReportDto.Report.Parser, new[]{ "Id", "LocationId", "AgentMacAddress", "AgentIpAddress", "AgentVersion", "ReportType", "ReportEndTime", "CLRVersion", "OperatingSystem", "InstalledNetFrameworks", "AutoUpdateEnabled", "IsStandalone", "UseSSL", "Mibs" }, new[]{ "AutoUpdateEnabled", "IsStandalone", "UseSSL" }, null, null, new pbr::GeneratedClrTypeInfo[] { new pbr::GeneratedClrTypeInfo(typeof(global::GartaRa.SnmpService.SnmpReportDto.Report.Types.VariableDto), global::GartaRa.SnmpService.SnmpReportDto.Report.Types.VariableDto.Parser, new[]{ "Oid", "Type", "Value", "Base64Value" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::GartaRa.SnmpService.SnmpReportDto.Report.Types.MibReportDto), global::GartaRa.SnmpService.SnmpReportDto.Report.Types.MibReportDto.Parser, new[]{ "Id", "PollId", "SerialNumber", "MacAddress", "MacAddresses", "AccountId", "DataCollectorId", "StartedAt", "FinishedAt", "IsSuccess", "Errors", "Size", "IpAddress", "SysObjectId", "PrinterKey", "ModelName", "Community", "Mib" }, null, null, null, null)}),
+          new pbr::GeneratedClrTypeInfo(typeof(global::GartaRa.SnmpService.SnmpReportDto.HelloReply), global::GartaRa.SnmpService.SnmpReportDto.HelloReply.Parser, new[]{ "Message" }, null, null, null, null)
         }));
   }
   #endregion
 
+}
 }
 #endregion Designer generated code

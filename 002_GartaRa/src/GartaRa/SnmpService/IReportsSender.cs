@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using GartaRa.Data.Remote;
+using GartaRa.Data.CollectedData;
 using GartaRa.SnmpService.Manager;
 
 namespace GartaRa.SnmpService
@@ -23,13 +24,16 @@ namespace GartaRa.SnmpService
         }
     }
 
+    /// <summary>
+    /// sensitiveDataFilter is a flags value and can combine several fields.
+    /// </summary>
     public interface IReportsSender
     {
         /// <summary>
         /// Returns null when no attempt was made, so the caller records neither success nor
         /// failure.
         /// </summary>
-        Task<ReportSendingResult> TrySendReport(DateTime reportDate, DeviceReportDataFilter data);
+        Task<ReportSendingResult> TrySendReport(DateTime reportDate, DeviceReportDataFilter sensitiveDataFilter);
         ReportingStatus GetStatus();
     }
 }

@@ -6,6 +6,7 @@ using GartaRa.Data.CollectedData;
 using GartaRa.Data.Remote;
 using GartaRa.SnmpService.Manager;
 using GartaRa.SnmpService.Manager.Profiler;
+using GartaRa.SnmpService.SnmpReportDto;
 using log4net;
 
 namespace GartaRa.SnmpService

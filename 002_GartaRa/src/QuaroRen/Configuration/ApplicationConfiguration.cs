@@ -18,9 +18,14 @@ namespace QuaroRen.Configuration
 			ConnectionStrings = new ConnectionStrings(configuration);
 		}
 
+		/// <summary>
+		/// Opens the .config file of the assembly holding this code (GartaRa.dll.config beside
+		/// GartaRa.dll), which is the program's own file and is also found when a test host loads
+		/// the assembly. A missing file gives empty settings.
+		/// </summary>
 		private static System.Configuration.Configuration OpenApplicationConfiguration()
 		{
-            return null;
+            return ConfigurationManager.OpenExeConfiguration(typeof(ApplicationConfiguration).Assembly.Location);
         }
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using Server.Data.Dto;
 using GartaRa.SnmpService.Manager.Polling;
-using GartaRa.SnmpService.Manager.Polling.PrinterSnmpQuery;
 using GartaRa.SnmpService.Manager.Profiler;
 using GartaRa.SnmpService.TransactionalPolling;
 

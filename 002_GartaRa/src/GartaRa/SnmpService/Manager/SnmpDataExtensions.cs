@@ -9,7 +9,7 @@ namespace GartaRa.SnmpService.Manager
         /// <summary>
         /// Example: 1.3.6.1.2.1.2.2.1.6 with {3} appended gives 1.3.6.1.2.1.2.2.1.6.3.
         /// </summary>
-        public static ObjectIdentifier Append(this ObjectIdentifier oid, uint[] oidFragment)
+        public static ObjectIdentifier Append(this ObjectIdentifier oid, params uint[] oidFragment)
         {
             var numbers = oid.ToNumerical().ToList();
             numbers.AddRange(oidFragment);

@@ -8,7 +8,6 @@ using GartaRa.Data;
 using GartaRa.Data.CollectedData;
 using GartaRa.Data.Remote;
 using GartaRa.SnmpService.Manager.Polling;
-using GartaRa.SnmpService.Snmp;
 using log4net;
 using Microsoft.Data.Sqlite;
 using MeterEvent = GartaRa.Data.Remote.MeterEvent;
@@ -73,7 +72,7 @@ namespace GartaRa.SnmpService.Manager
 				// The columns in this list are read by name, so their order does not matter to the
 				// materializer.
 				cmd.CommandText = @"select ID, pollID, ipAddress, community, discoveredPrinterID, sysObjectId, printerKey, printerName, printerManufacturer, printerTechnology, 
-                            isColor, model, serialNumber, macAddress, firmware,
+                            isColor, model, serialNumber, macAddress, macAddresses, firmware,
                             bwTotal, colorTotal, 
                             faxColorIncludeInTotals, faxBwIncludeInTotals, scanColorIncludeInTotals, scanBwIncludeInTotals,
                             printTotal, printColor, printBw, printBwImpressions, printImpressionsTotal,

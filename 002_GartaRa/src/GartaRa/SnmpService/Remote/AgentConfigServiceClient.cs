@@ -10,25 +10,10 @@ namespace GartaRa.SnmpService.Remote
     {
     
         /// <summary>
-        /// Uses the endpoint from configuration. The overloads below pick an endpoint by name or
-        /// set the binding and address directly.
+        /// Uses the endpoint from configuration. The overload below sets the binding and address
+        /// directly.
         /// </summary>
         public AgentConfigServiceClient()
-        {
-        }
-    
-        public AgentConfigServiceClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName)
-        {
-        }
-    
-        public AgentConfigServiceClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress)
-        {
-        }
-    
-        public AgentConfigServiceClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress)
         {
         }
     

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using GartaRa.Data.CollectedData;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
@@ -85,7 +88,7 @@ namespace GartaRa.SnmpService.Manager.Polling
                 }
                 catch (Exception e)
                 {
-                    _eventLog.EventWarning("Supplies", "System", null, "Error reading printer supplies: " + e.Message);
+                    _eventLog.EventWarning("Supplies", "System", (string)null, "Error reading printer supplies: " + e.Message);
                     Log.Error("Error reading supply ", e);
                 }
             }
@@ -126,7 +129,7 @@ namespace GartaRa.SnmpService.Manager.Polling
             {
                 // Any failure during the walk or grouping discards every row, and the method
                 // returns an empty list.
-                _eventLog.EventWarning("Supplies", "System", null, "Error querying printer supplies: " + e.Message);
+                _eventLog.EventWarning("Supplies", "System", (string)null, "Error querying printer supplies: " + e.Message);
                 Log.Error("Error querying supplies", e);
             }
             return new List<PrinterSupply>();

@@ -1,3 +1,4 @@
+using System.Linq;
 using Lextm.SharpSnmpLib;
 
 namespace GartaRa.SnmpService.Manager.Polling

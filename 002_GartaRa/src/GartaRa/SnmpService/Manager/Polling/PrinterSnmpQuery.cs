@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;

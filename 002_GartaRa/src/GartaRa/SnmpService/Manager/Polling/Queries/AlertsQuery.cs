@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using GartaRa.Data.CollectedData;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
@@ -94,7 +97,7 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
                 }
                 catch (Exception e)
                 {
-                    _eventLog.EventWarning("Supplies", "System", null, "Error reading printer supplies: " + e.Message);
+                    _eventLog.EventWarning("Supplies", "System", (string)null, "Error reading printer supplies: " + e.Message);
                     Log.Error("Error reading supply ", e);
                 }
             }
@@ -128,7 +131,7 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
             }
             catch (Exception e)
             {
-                _eventLog.EventWarning("Alerts", "System", null, "Error querying alerts: " + e.Message);
+                _eventLog.EventWarning("Alerts", "System", (string)null, "Error querying alerts: " + e.Message);
                 Log.Error("Error querying alerts", e);
             }
             return true;

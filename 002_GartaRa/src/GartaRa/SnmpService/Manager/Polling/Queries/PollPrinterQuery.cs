@@ -387,7 +387,7 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
                 // PhysicalAddress.None instead of the call failing.
                 return new[] {new Tuple<PhysicalAddress, string>(PhysicalAddress.None, "x")};
             }
-            catch (TimeoutException e)
+            catch (System.TimeoutException e)
             {
                 Log.Error(e);
                 return new[] { new Tuple<PhysicalAddress, string>(PhysicalAddress.None, "x") };

@@ -1,0 +1,6 @@
+namespace GartaRa.SnmpService.Manager
+{
+	public interface IDiscoveryScheduler : IPeriodicalScheduler
+	{
+	}
+}

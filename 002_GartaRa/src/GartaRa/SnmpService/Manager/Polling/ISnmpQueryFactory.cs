@@ -1,0 +1,7 @@
+namespace GartaRa.SnmpService.Manager.Polling
+{
+	public interface ISnmpQueryFactory
+	{
+		ISnmpQuery Create(SnmpCredentials printerCredentials, int timeout = 2500);
+	}
+}

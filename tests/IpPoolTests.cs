@@ -1,0 +1,42 @@
+using System.Linq;
+using System.Net;
+using GartaRa.SnmpService.Manager;
+using Xunit;
+
+namespace Tests
+{
+    public class IpPoolTests
+    {
+        private static IpPool Pool(string from, string to)
+        {
+            return new IpPool(IPAddress.Parse(from).GetAddressBytes(), IPAddress.Parse(to).GetAddressBytes());
+        }
+
+        [Fact]
+        public void RangeIsInclusiveInEitherOrderAndCrossesOctets()
+        {
+            var expected = new[] { "10.0.0.254", "10.0.0.255", "10.0.1.0", "10.0.1.1" };
+            foreach (var pool in new[] { Pool("10.0.0.254", "10.0.1.1"), Pool("10.0.1.1", "10.0.0.254") })
+            {
+                Assert.Equal(expected, pool.Select(ip => ip.ToString()).ToArray());
+                Assert.Equal(4, pool.GetSize());
+                Assert.True(pool.Contain(IPAddress.Parse("10.0.0.254")));
+                Assert.True(pool.Contain(IPAddress.Parse("10.0.1.1")));
+                Assert.False(pool.Contain(IPAddress.Parse("10.0.1.2")));
+                Assert.False(pool.Contain(IPAddress.Parse("::1")));
+            }
+        }
+
+        [Fact]
+        public void OneHostPoolHoldsOnlyThatHost()
+        {
+            var pool = Pool("127.0.0.11", "127.0.0.11");
+            Assert.Equal(1, pool.GetSize());
+            Assert.Equal(new[] { IPAddress.Parse("127.0.0.11") }, pool.ToArray());
+            Assert.False(pool.Contain(IPAddress.Parse("127.0.0.12")));
+
+            var v6 = Pool("fe80::ffff", "fe80::1:0");
+            Assert.Equal(new[] { "fe80::ffff", "fe80::1:0" }, v6.Select(ip => ip.ToString()).ToArray());
+        }
+    }
+}
