@@ -19,13 +19,19 @@ namespace GartaRa.Tests
         public static readonly Guid LocationId = Guid.Parse("5f0c8a4e-1d2b-4c3a-9e7f-0a1b2c3d4e5f");
 
         private readonly Process _server;
+        private readonly bool _startedPrinters;
 
         public string DataDir { get; } = Directory.CreateTempSubdirectory("gartara-server-data").FullName;
         public string ReceivedDir { get; } = Directory.CreateTempSubdirectory("gartara-server-received").FullName;
 
         public StandIns()
         {
-            Run(Path.Combine(Root, "stubs/printers/start-printers.sh"), "");
+            // Printers already running (started by hand from the README) are used as they are.
+            _startedPrinters = Run("-c \"kill -0 $(cat /tmp/gartara-printers/colour.pid)\"") != 0;
+            if (_startedPrinters)
+            {
+                Assert.Equal(0, Run(Path.Combine(Root, "stubs/printers/start-printers.sh")));
+            }
             foreach (var file in Directory.GetFiles(Path.Combine(Root, "stubs/AgentServer/data"), "*", SearchOption.AllDirectories))
             {
                 var target = Path.Combine(DataDir, Path.GetRelativePath(Path.Combine(Root, "stubs/AgentServer/data"), file));
@@ -67,14 +73,17 @@ namespace GartaRa.Tests
         {
             _server.Kill(true);
             _server.WaitForExit();
-            Run(Path.Combine(Root, "stubs/printers/start-printers.sh"), "stop");
+            if (_startedPrinters)
+            {
+                Run(Path.Combine(Root, "stubs/printers/start-printers.sh") + " stop");
+            }
         }
 
-        private static void Run(string script, string args)
+        private static int Run(string bashArguments)
         {
-            using var process = Process.Start("bash", $"\"{script}\" {args}");
+            using var process = Process.Start(new ProcessStartInfo("bash", bashArguments) { RedirectStandardError = true });
             process.WaitForExit();
-            Assert.Equal(0, process.ExitCode);
+            return process.ExitCode;
         }
 
         private static string FindRoot()
