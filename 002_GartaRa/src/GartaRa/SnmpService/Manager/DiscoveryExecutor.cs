@@ -135,8 +135,7 @@ namespace GartaRa.SnmpService.Manager
                     _profiler.Discovery.BytesReceived.AddSample(new NumberSample(bytesReceived));
                     Log.Info($"Discovered {identified.Count} network devices");
 
-                    // Visibility is rewritten by each call in turn, so the age rule applied last
-                    // decides; a printer outside the ranges is no longer found and ages out.
+                    // The range rule rewrites visibility; the age rule then only hides.
                     _discoveriesStorage.HideOutOfRangePrinters(pool);
                     _discoveriesStorage.HideOldDiscoveries();
 

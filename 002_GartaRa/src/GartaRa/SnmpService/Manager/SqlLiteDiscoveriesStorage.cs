@@ -476,14 +476,13 @@ namespace GartaRa.SnmpService.Manager
         
         /// <summary>
         /// Hides printers last discovered more than 30 days before local now. For example, a
-        /// printer found 31 days ago becomes hidden and one found 29 days ago becomes visible.
-        /// Because visibility is rewritten from this rule alone, it undoes hiding done by
-        /// HideOutOfRangePrinters, and the reverse is also true.
+        /// printer found 31 days ago becomes hidden; one found 29 days ago keeps its visibility,
+        /// so hiding done by HideOutOfRangePrinters stays.
         /// </summary>
         public void HideOldDiscoveries()
         {
             var threshold = DateTime.Now.Add(TimeSpan.FromDays(-30));
-            HidePrintersIfNeeded(printer => printer.DiscoveryTime < threshold, true);
+            HidePrintersIfNeeded(printer => printer.DiscoveryTime < threshold, false);
         }
 
         public void HideOutOfRangePrinters(DiscoveryIpPool addresses)
