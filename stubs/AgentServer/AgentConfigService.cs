@@ -36,7 +36,10 @@ namespace AgentServer
 
         public async Task Handle(HttpContext context)
         {
-            var request = await XDocument.LoadAsync(context.Request.Body, LoadOptions.None, context.RequestAborted);
+            // The agent's serializer writes control characters of MIB values (OctetStrings as text,
+            // e.g. a MAC address) as character references such as &#x0;, which a checking reader refuses.
+            using var reader = XmlReader.Create(context.Request.Body, new XmlReaderSettings { Async = true, CheckCharacters = false });
+            var request = await XDocument.LoadAsync(reader, LoadOptions.None, context.RequestAborted);
             // The wrapper element names the operation (SOAPAction says the same; for
             // UploadLocationDtoReport it is http://tempuri.org/INewAgentConfigService/UploadLocationDtoReport).
             var call = request.Root?.Element(XName.Get("Body", SoapNs))?.Elements().FirstOrDefault();
@@ -86,14 +89,14 @@ namespace AgentServer
                     var location = Param<Guid>(call, "location");
                     // Deserialising checks that the report matches the DataContract; the file keeps the XML as sent.
                     var report = Param<_valrevel.SnmpReportDto.Report>(call, "report");
-                    _received.Save("dto-report", location.ToString(), "xml", Element(call, "report").ToString());
+                    _received.Save("dto-report", location.ToString(), "xml", Text(Element(call, "report")));
                     return Response(operation);
                 }
                 case "UploadLocationReport":
                 {
                     var location = Param<Guid>(call, "location");
                     var report = Param<ReportData>(call, "report");
-                    _received.Save("report-data", location.ToString(), "xml", Element(call, "report").ToString());
+                    _received.Save("report-data", location.ToString(), "xml", Text(Element(call, "report")));
                     return Response(operation);
                 }
                 case "UploadLocationPrinterModels":
@@ -111,6 +114,19 @@ namespace AgentServer
         private static XElement Element(XElement call, string name)
         {
             return call.Element(XName.Get(name, ContractNs));
+        }
+
+        /// <summary>
+        /// The element as indented XML; control characters are written back as character references.
+        /// </summary>
+        private static string Text(XElement element)
+        {
+            var output = new StringBuilder();
+            using (var w = XmlWriter.Create(output, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true, CheckCharacters = false }))
+            {
+                element.WriteTo(w);
+            }
+            return output.ToString();
         }
 
         private static T Param<T>(XElement call, string name)

@@ -73,7 +73,7 @@ namespace GartaRa.SnmpService
             // Caching is the outermost wrapper, so only cache misses reach the profiling wrapper
             // and the config service. Cache hits add no profiler samples.
             var pollingScannerFactory = new PollingScannerFactory(l => new PollingConfiguration(l, BuildAgentConfigService(environmentSettings), !isStandalone, periodicScheduleTimeCalculator), pollingStorage, discoveriesStorage, new DefaultPollFactory(database), profiler, () => new CachingPollTableSource(new ProfilingPollTableSource(profiler, new WcfPollTableSource(BuildAgentConfigService(environmentSettings))), pollTableCacheDuration), agentStatus, modelsRegistry, AgentVersion, environmentSettings, mibwalkResultsRepository);
-            var reportsSenderFactory = new ReportsSenderFactory(environmentSettings, () => BuildAgentConfigService(environmentSettings), new ReportManager(new ViewerReportBuilder(pollingStorage, profiler, environmentSettings, isStandalone, mibwalkResultsRepository), profiler), pollingStorage, profiler, agentStatus);
+            var reportsSenderFactory = new ReportsSenderFactory(environmentSettings, () => new CompositeAgentConfigServiceClient(environmentSettings.Settings.Connection), new ReportManager(new ViewerReportBuilder(pollingStorage, profiler, environmentSettings, isStandalone, mibwalkResultsRepository), profiler), pollingStorage, profiler, agentStatus);
 
             // These handlers are combined into one composite for the config manager. The discovery
             // and polling handlers also go to the application.

@@ -152,19 +152,19 @@ namespace GartaRa.SnmpService
                         report.Mibs.Select(x => new Report.Types.MibReportDto()
                         {
                             Community = x.Community,
-                            Errors = x.Errors,
+                            Errors = x.Errors ?? "",
                             Id = x.Id.ToString(),
                             Mib = {x.Mib.Select(y => new Report.Types.VariableDto()
                             {
                                 Oid = y.Oid,
                                 Type = y.Type,
                                 Value = y.Value,
-                                Base64Value = y.Base64Value
+                                Base64Value = y.Base64Value ?? ""
                             }).OrderBy(m => new Lextm.SharpSnmpLib.ObjectIdentifier(m.Oid))},
                             Size = x.Size,
                             AccountId = x.AccountId.ToString(),
                             FinishedAt = Google.Protobuf.WellKnownTypes.Timestamp.FromDateTime(x.FinishedAt),
-                            IpAddress = x.IpAddress,
+                            IpAddress = x.IpAddress ?? "",
                             IsSuccess = x.IsSuccess,
                             MacAddress = x.MacAddress,
                             MacAddresses = {x.MacAddresses},
