@@ -336,7 +336,7 @@ namespace GartaRa.SnmpService.Manager
                     threadedTasksList.WaitUntilDone(token);
 
                     // A profiling failure only logs a warning, so the poll is still completed.
-                    TryAddProfilingData(printersPolling, oidRequests);
+                    TryAddProfilingData(printersPolling, ref oidRequests);
 
                     Log.Info("poll complete");
                     poll.Complete();
@@ -386,11 +386,11 @@ namespace GartaRa.SnmpService.Manager
             return new ThreadedTasklist { NumThreads = NumberOfThreads };
         }
 
-        private void TryAddProfilingData(IEnumerable<PrinterPolling> printersPolling, Sample<long> oidRequests)
+        private void TryAddProfilingData(IEnumerable<PrinterPolling> printersPolling, ref Sample<long> oidRequests)
         {
             try
             {
-                AddProfilingData(printersPolling, oidRequests);
+                AddProfilingData(printersPolling, ref oidRequests);
             }
             catch (Exception e)
             {
@@ -401,7 +401,7 @@ namespace GartaRa.SnmpService.Manager
         /// <summary>
         /// Devices with no Result are skipped so they do not add samples.
         /// </summary>
-        private void AddProfilingData(IEnumerable<PrinterPolling> printersPolling, Sample<long> oidRequests)
+        private void AddProfilingData(IEnumerable<PrinterPolling> printersPolling, ref Sample<long> oidRequests)
         {
             foreach (PrinterPolling printerPolling in printersPolling.Where(printerPolling => printerPolling.Result != null))
             {

@@ -35,6 +35,7 @@ namespace GartaRa.SnmpService.Manager.Polling
         private readonly int _timeout;
         private readonly string _community;
         private readonly VersionCode _version;
+        private readonly SnmpCredentials _printerCredentials;
 
         /// <summary>
         /// The constructor is protected, so instances come only from PrinterQueryFactory or a
@@ -47,6 +48,7 @@ namespace GartaRa.SnmpService.Manager.Polling
             _timeout = timeout;
             _community = printerCredentials.Community;
             _version = printerCredentials.SnmpVersion;
+            _printerCredentials = printerCredentials;
             _queryStatistics = queryStatistics;
         }
 
@@ -93,7 +95,11 @@ namespace GartaRa.SnmpService.Manager.Polling
             ISnmpMessage response = null;
             try
             {
-                request = new GetNextRequestMessage(Messenger.NextMessageId, _version, new OctetString(_community), variablesToGet);
+                // v3 has no community: the request is built from the user, keys and engine values the
+                // credentials found.
+                request = _version == VersionCode.V3
+                    ? new GetNextRequestMessage(_version, Messenger.NextMessageId, Messenger.NextRequestId, _printerCredentials.Username, variablesToGet, _printerCredentials.Privacy, Messenger.MaxMessageSize, _printerCredentials.LastResponseMessage)
+                    : new GetNextRequestMessage(Messenger.NextMessageId, _version, new OctetString(_community), variablesToGet);
                 Log.Debug($"{request} [{request.Variables().FormatVariables()}] -> {_ip}:{_port}");
                 response = request.GetResponseWithRetry(_timeout, receiver, 4);
                 Log.Debug($"{_ip}:{_port} -> Received [{response.FormatVariables()}]");
@@ -131,7 +137,9 @@ namespace GartaRa.SnmpService.Manager.Polling
             ISnmpMessage response = null;
             try
             {
-                request = new GetRequestMessage(Messenger.NextMessageId, _version, new OctetString(_community), variablesToGet);
+                request = _version == VersionCode.V3
+                    ? new GetRequestMessage(_version, Messenger.NextMessageId, Messenger.NextRequestId, _printerCredentials.Username, new OctetString(_printerCredentials.ContextName), variablesToGet, _printerCredentials.Privacy, Messenger.MaxMessageSize, _printerCredentials.LastResponseMessage)
+                    : new GetRequestMessage(Messenger.NextMessageId, _version, new OctetString(_community), variablesToGet);
                 Log.Debug($"{request} [{request.Variables().FormatVariables()}] -> {_ip}:{_port}");
                 response = request.GetResponseWithRetry(_timeout, receiver, 4);
                 Log.Debug($"{_ip}:{_port} -> Received [{response.FormatVariables()}]");

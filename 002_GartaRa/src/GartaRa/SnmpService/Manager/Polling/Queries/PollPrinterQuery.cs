@@ -36,7 +36,7 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
         
         protected readonly ObjectIdentifier OutputRoot = new ObjectIdentifier("1.3.6.1.2.1.43.9.2");
         protected readonly ObjectIdentifier OutputMaxCapacity = new ObjectIdentifier("1.3.6.1.2.1.43.9.2.1.4");
-        protected readonly ObjectIdentifier OutputDescription = new ObjectIdentifier("1.3.6.1.2.1.43.9.12");
+        protected readonly ObjectIdentifier OutputDescription = new ObjectIdentifier("1.3.6.1.2.1.43.9.2.1.12");
         protected readonly ObjectIdentifier OutputRemainingCapacity = new ObjectIdentifier("1.3.6.1.2.1.43.9.2.1.5");
         protected readonly ObjectIdentifier OutputUnits = new ObjectIdentifier("1.3.6.1.2.1.43.9.2.1.3");
         protected readonly ObjectIdentifier OutputDelivery = new ObjectIdentifier("1.3.6.1.2.1.43.9.2.1.20");
@@ -227,7 +227,7 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
 
                 var root = OutputRoot.ToNumerical();
                 var outputTrays = query.QueryList(OutputRoot);
-                var outputTraysByTray = outputTrays.GroupBy(m => m.Pdu().Variables[0].Id.ToNumerical().Skip(root.Length).First());
+                var outputTraysByTray = outputTrays.GroupBy(m => m.Pdu().Variables[0].Id.ToNumerical().Skip(root.Length + 3).First());
 
                 trays.AddRange(outputTraysByTray.Select(ReadOutputTray));
             }
@@ -276,7 +276,7 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
 
                 var root = CoverRoot.ToNumerical();
                 var coverTrays = query.QueryList(CoverRoot);
-                var coverByTray = coverTrays.GroupBy(m => m.Pdu().Variables[0].Id.ToNumerical().Skip(root.Length).First());
+                var coverByTray = coverTrays.GroupBy(m => m.Pdu().Variables[0].Id.ToNumerical().Skip(root.Length + 3).First());
 
                 covers.AddRange(coverByTray.Select(ReadCover));
             }
