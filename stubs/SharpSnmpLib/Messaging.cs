@@ -147,112 +147,84 @@ namespace Lextm.SharpSnmpLib.Messaging
         }
     }
 
-    public sealed class GetRequestMessage : ISnmpMessage
+    /// <summary>A message held as its parts and its encoding.</summary>
+    public abstract class WireMessage : ISnmpMessage
     {
-        private readonly Wire _w;
+        internal Wire W;
 
+        public byte[] ToBytes() => W.Bytes;
+        public Header Header => W.Header;
+        public SecurityParameters Parameters => W.Parameters;
+        public Scope Scope => W.Scope;
+        public VersionCode Version => W.Version;
+        public IPrivacyProvider Privacy => W.Privacy;
+    }
+
+    public sealed class GetRequestMessage : WireMessage
+    {
         public GetRequestMessage(int requestId, VersionCode version, OctetString community, IList<Variable> variables)
         {
-            _w = Codec.Community(SnmpType.GetRequestPdu, requestId, version, community, variables);
+            W = Codec.Community(SnmpType.GetRequestPdu, requestId, version, community, variables);
         }
 
         public GetRequestMessage(VersionCode version, int messageId, int requestId, OctetString userName, OctetString contextName,
             IList<Variable> variables, IPrivacyProvider privacy, int maxMessageSize, ISnmpMessage report)
         {
-            _w = Codec.Usm(SnmpType.GetRequestPdu, version, messageId, requestId, userName, contextName, variables, 0, 0, privacy, maxMessageSize, report);
+            W = Codec.Usm(SnmpType.GetRequestPdu, version, messageId, requestId, userName, contextName, variables, 0, 0, privacy, maxMessageSize, report);
         }
 
-        public byte[] ToBytes() => _w.Bytes;
-        public Header Header => _w.Header;
-        public SecurityParameters Parameters => _w.Parameters;
-        public Scope Scope => _w.Scope;
-        public VersionCode Version => _w.Version;
-        public IPrivacyProvider Privacy => _w.Privacy;
         public override string ToString() => $"GetRequestMessage {Version} request-id {this.RequestId()}";
     }
 
-    public sealed class GetNextRequestMessage : ISnmpMessage
+    public sealed class GetNextRequestMessage : WireMessage
     {
-        private readonly Wire _w;
-
         public GetNextRequestMessage(int requestId, VersionCode version, OctetString community, IList<Variable> variables)
         {
-            _w = Codec.Community(SnmpType.GetNextRequestPdu, requestId, version, community, variables);
+            W = Codec.Community(SnmpType.GetNextRequestPdu, requestId, version, community, variables);
         }
 
         /// <summary>Default context (empty context name).</summary>
         public GetNextRequestMessage(VersionCode version, int messageId, int requestId, OctetString userName,
             IList<Variable> variables, IPrivacyProvider privacy, int maxMessageSize, ISnmpMessage report)
         {
-            _w = Codec.Usm(SnmpType.GetNextRequestPdu, version, messageId, requestId, userName, OctetString.Empty, variables, 0, 0, privacy, maxMessageSize, report);
+            W = Codec.Usm(SnmpType.GetNextRequestPdu, version, messageId, requestId, userName, OctetString.Empty, variables, 0, 0, privacy, maxMessageSize, report);
         }
 
-        public byte[] ToBytes() => _w.Bytes;
-        public Header Header => _w.Header;
-        public SecurityParameters Parameters => _w.Parameters;
-        public Scope Scope => _w.Scope;
-        public VersionCode Version => _w.Version;
-        public IPrivacyProvider Privacy => _w.Privacy;
         public override string ToString() => $"GetNextRequestMessage {Version} request-id {this.RequestId()}";
     }
 
     /// <summary>GetBulk requests of BulkWalk.</summary>
-    internal sealed class GetBulkRequestMessage : ISnmpMessage
+    internal sealed class GetBulkRequestMessage : WireMessage
     {
-        private readonly Wire _w;
-
         internal GetBulkRequestMessage(Wire w)
         {
-            _w = w;
+            W = w;
         }
-
-        public byte[] ToBytes() => _w.Bytes;
-        public Header Header => _w.Header;
-        public SecurityParameters Parameters => _w.Parameters;
-        public Scope Scope => _w.Scope;
-        public VersionCode Version => _w.Version;
-        public IPrivacyProvider Privacy => _w.Privacy;
     }
 
-    public sealed class ResponseMessage : ISnmpMessage
+    public sealed class ResponseMessage : WireMessage
     {
-        private readonly Wire _w;
-
         internal ResponseMessage(Wire w)
         {
-            _w = w;
+            W = w;
         }
 
         public ErrorCode ErrorStatus => this.Pdu().ErrorStatus.ToErrorCode();
-        public byte[] ToBytes() => _w.Bytes;
-        public Header Header => _w.Header;
-        public SecurityParameters Parameters => _w.Parameters;
-        public Scope Scope => _w.Scope;
-        public VersionCode Version => _w.Version;
-        public IPrivacyProvider Privacy => _w.Privacy;
         public override string ToString() => $"ResponseMessage {Version} request-id {this.RequestId()} {ErrorStatus}";
     }
 
-    public sealed class ReportMessage : ISnmpMessage
+    public sealed class ReportMessage : WireMessage
     {
-        private readonly Wire _w;
-
         internal ReportMessage(Wire w)
         {
-            _w = w;
+            W = w;
         }
 
         public ReportMessage(VersionCode version, Header header, SecurityParameters parameters, Scope scope, IPrivacyProvider privacy, byte[] length)
         {
-            _w = new Wire { Version = version, Header = header, Parameters = parameters, Scope = scope, Privacy = privacy, Bytes = length };
+            W = new Wire { Version = version, Header = header, Parameters = parameters, Scope = scope, Privacy = privacy, Bytes = length };
         }
 
-        public byte[] ToBytes() => _w.Bytes;
-        public Header Header => _w.Header;
-        public SecurityParameters Parameters => _w.Parameters;
-        public Scope Scope => _w.Scope;
-        public VersionCode Version => _w.Version;
-        public IPrivacyProvider Privacy => _w.Privacy;
         public override string ToString() => $"ReportMessage {string.Join(", ", this.Pdu().Variables)}";
     }
 
