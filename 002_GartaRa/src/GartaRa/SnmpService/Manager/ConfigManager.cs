@@ -99,11 +99,14 @@ namespace GartaRa.SnmpService.Manager
                 // Equals, or when the reload is forced.
                 if ((upstreamLocation != null && ((Location == null) || (upstreamLocation.Equals(Location) == false))) || force)
                 {
+                    // The handlers run first: when one throws, the old settings stay held, so the
+                    // next reload sees the change again and retries them.
+                    Log.Info($"Location {locationId} settings changed ({upstreamLocation?.Name}); restarting discovery, polling and reporting");
+                    _callback.LocationSettingsChanged(upstreamLocation);
                     _location = upstreamLocation;
                     // Once settings exist, this moves the timer from the 30 s retry to the 10 min
                     // period.
                     _locationTimer.Change(GetDelayMilliseconds(), GetDelayMilliseconds());
-                    _callback.LocationSettingsChanged(upstreamLocation);
                 }
 
                 // Also reached when nothing changed, so a fetch with equal settings still counts

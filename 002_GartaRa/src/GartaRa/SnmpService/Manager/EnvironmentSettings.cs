@@ -48,7 +48,8 @@ namespace GartaRa.SnmpService.Manager
         /// </summary>
         public async Task TryChangeSettings(AgentSettings settings)
         {
-            var previousLocationId = Settings.Connection?.LocationId;
+            // Read from the storage: a caller may have changed the cached Settings object itself.
+            var previousLocationId = _storage.LoadSettings().Connection?.LocationId;
 
             _storage.SaveSettings(settings);
             Invalidate();
