@@ -31,7 +31,10 @@ namespace GartaRa.Tests
             var manager = new AutoUpdateManager(new DefaultAutoUpdaterFactory(environmentSettings), TimeSpan.FromMilliseconds(200));
             var updates = Path.Combine(Path.GetTempPath(), "GartaRa", "updates");
             var fetched = Path.Combine(updates, "1.1.0", "GartaRa-1.1.0.package");
-            File.Delete(fetched);
+            if (Directory.Exists(updates))
+            {
+                Directory.Delete(updates, true);
+            }
 
             _standIns.EditData("autoupdate.json", "\"1.0.0\"", "\"1.1.0\"");
             try

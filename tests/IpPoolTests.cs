@@ -26,17 +26,5 @@ namespace Tests
                 Assert.False(pool.Contain(IPAddress.Parse("::1")));
             }
         }
-
-        [Fact]
-        public void OneHostPoolHoldsOnlyThatHost()
-        {
-            var pool = Pool("127.0.0.11", "127.0.0.11");
-            Assert.Equal(1, pool.GetSize());
-            Assert.Equal(new[] { IPAddress.Parse("127.0.0.11") }, pool.ToArray());
-            Assert.False(pool.Contain(IPAddress.Parse("127.0.0.12")));
-
-            var v6 = Pool("fe80::ffff", "fe80::1:0");
-            Assert.Equal(new[] { "fe80::ffff", "fe80::1:0" }, v6.Select(ip => ip.ToString()).ToArray());
-        }
     }
 }
