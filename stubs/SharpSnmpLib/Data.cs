@@ -22,7 +22,6 @@ namespace Lextm.SharpSnmpLib
         Counter32 = 0x41,
         Gauge32 = 0x42,
         TimeTicks = 0x43,
-        Opaque = 0x44,
         Counter64 = 0x46,
         NoSuchObject = 0x80,
         NoSuchInstance = 0x81,
@@ -63,7 +62,7 @@ namespace Lextm.SharpSnmpLib
         }
     }
 
-    public sealed class ObjectIdentifier : ISnmpData, IEquatable<ObjectIdentifier>, IComparable<ObjectIdentifier>, IComparable
+    public sealed class ObjectIdentifier : ISnmpData, IEquatable<ObjectIdentifier>, IComparable<ObjectIdentifier>
     {
         private readonly uint[] _arcs;
 
@@ -151,15 +150,13 @@ namespace Lextm.SharpSnmpLib
             return _arcs.Length.CompareTo(other._arcs.Length);
         }
 
-        public int CompareTo(object obj) => CompareTo(obj as ObjectIdentifier);
-
         public static bool operator ==(ObjectIdentifier left, ObjectIdentifier right) =>
             ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);
 
         public static bool operator !=(ObjectIdentifier left, ObjectIdentifier right) => !(left == right);
     }
 
-    public sealed class OctetString : ISnmpData, IEquatable<OctetString>
+    public sealed class OctetString : ISnmpData
     {
         private readonly byte[] _raw;
 
@@ -189,9 +186,7 @@ namespace Lextm.SharpSnmpLib
         /// <summary>Null unless the value is six bytes long.</summary>
         public PhysicalAddress ToPhysicalAddress() => _raw.Length == 6 ? new PhysicalAddress(GetRaw()) : null;
 
-        public bool Equals(OctetString other) => !ReferenceEquals(other, null) && _raw.SequenceEqual(other._raw);
-
-        public override bool Equals(object obj) => Equals(obj as OctetString);
+        public override bool Equals(object obj) => obj is OctetString other && _raw.SequenceEqual(other._raw);
 
         public override int GetHashCode() => _raw.Aggregate(17, (h, b) => unchecked(h * 31 + b));
 
@@ -201,7 +196,7 @@ namespace Lextm.SharpSnmpLib
         public static bool operator !=(OctetString left, OctetString right) => !(left == right);
     }
 
-    public sealed class Integer32 : ISnmpData, IEquatable<Integer32>
+    public sealed class Integer32 : ISnmpData
     {
         private readonly int _value;
 
@@ -220,9 +215,7 @@ namespace Lextm.SharpSnmpLib
 
         public override string ToString() => _value.ToString(CultureInfo.InvariantCulture);
 
-        public bool Equals(Integer32 other) => !ReferenceEquals(other, null) && _value == other._value;
-
-        public override bool Equals(object obj) => Equals(obj as Integer32);
+        public override bool Equals(object obj) => obj is Integer32 other && _value == other._value;
 
         public override int GetHashCode() => _value;
 
@@ -313,7 +306,7 @@ namespace Lextm.SharpSnmpLib
     }
 
     /// <summary>IpAddress (RFC 2578), printed in dotted form.</summary>
-    public sealed class IP : ISnmpData
+    internal sealed class IP : ISnmpData
     {
         private readonly byte[] _raw;
 
