@@ -111,6 +111,7 @@ namespace GartaRa.Tests
             finally
             {
                 File.WriteAllText(models, original);
+                File.Delete(Path.Combine(_standIns.ReceivedDir, "registered-models.json"));
             }
         }
 

@@ -35,11 +35,16 @@ namespace AgentServer
         };
 
         private readonly string _dir;
+        private readonly string _registeredModelsPath;
         private readonly object _modelsLock = new();
 
-        public DataStore(string dir)
+        /// <summary>
+        /// Models the agent registers are kept in the received folder; the data folder is only read.
+        /// </summary>
+        public DataStore(string dir, string receivedDir)
         {
             _dir = dir;
+            _registeredModelsPath = Path.Combine(receivedDir, "registered-models.json");
         }
 
         private T Read<T>(string file)
@@ -120,30 +125,39 @@ namespace AgentServer
         {
             lock (_modelsLock)
             {
-                return Read<ModelsJson>("models.json").Models.FirstOrDefault(m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey);
+                return RegisteredModels().Concat(Read<ModelsJson>("models.json").Models).FirstOrDefault(m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey);
             }
         }
 
+        private List<ModelEntry> RegisteredModels()
+        {
+            return File.Exists(_registeredModelsPath)
+                ? JsonSerializer.Deserialize<List<ModelEntry>>(File.ReadAllText(_registeredModelsPath), ReadJson)
+                : new List<ModelEntry>();
+        }
+
         /// <summary>
-        /// Adds the model or updates its descriptive fields; the tasks of a known model stay.
+        /// Adds the model to the registered ones or updates its descriptive fields there; the tasks
+        /// of a known model stay.
         /// </summary>
         public void SaveModel(int manufacturerId, string modelKey, ModelEntry request)
         {
             lock (_modelsLock)
             {
-                var models = Read<ModelsJson>("models.json");
-                var model = models.Models.FirstOrDefault(m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey);
+                var models = RegisteredModels();
+                var model = models.FirstOrDefault(m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey);
                 if (model == null)
                 {
-                    model = new ModelEntry { ManufacturerId = manufacturerId, FullModelKey = modelKey, Tasks = new JsonArray() };
-                    models.Models.Add(model);
+                    model = Read<ModelsJson>("models.json").Models.FirstOrDefault(m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey)
+                        ?? new ModelEntry { ManufacturerId = manufacturerId, FullModelKey = modelKey, Tasks = new JsonArray() };
+                    models.Add(model);
                 }
                 model.ModelName = request.ModelName ?? model.ModelName;
                 model.SysObjectId = request.SysObjectId ?? model.SysObjectId;
                 model.SysDescription = request.SysDescription ?? model.SysDescription;
                 model.HrDeviceId = request.HrDeviceId ?? model.HrDeviceId;
                 model.HrDeviceDescription = request.HrDeviceDescription ?? model.HrDeviceDescription;
-                File.WriteAllText(Path.Combine(_dir, "models.json"), JsonSerializer.Serialize(models, ReadJson));
+                File.WriteAllText(_registeredModelsPath, JsonSerializer.Serialize(models, ReadJson));
             }
         }
 
