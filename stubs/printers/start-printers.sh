@@ -35,10 +35,12 @@ start() { # name address auth-proto priv-proto
     mkdir -p "$run/$name-cache"
     chown nobody:nogroup "$run/$name-cache"
     rm -f "$run/$name.log"
+    # Served from a copy that the user nobody may read, wherever the checkout lies.
+    rm -rf "$run/$name" && cp -r "$here/$name" "$run/$name" && chmod -R a+rX "$run/$name"
     # snmpsimd serves a data file per community (v1/v2c) or context name (v3). For the empty v3
     # context it looks for a file named after the UDP transport ID, hence the symlink
     # 1.3.6.1.6.1.1.0.snmprec -> public.snmprec in each data directory.
-    snmpsimd --data-dir="$here/$name" --cache-dir="$run/$name-cache" \
+    snmpsimd --data-dir="$run/$name" --cache-dir="$run/$name-cache" \
         --agent-udpv4-endpoint="$address:161" \
         --v3-user=gartara --v3-auth-key=gartaAuth2024 --v3-auth-proto="$3" \
         --v3-priv-key=gartaPriv2024 --v3-priv-proto="$4" \
