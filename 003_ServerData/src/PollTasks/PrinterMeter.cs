@@ -153,8 +153,8 @@ namespace Server.Data.PollTasks
         A4TotalColor,
         A3TotalBw,
         /// <summary>
-        /// Last member, with value 132. A new member added here gets 133 and leaves every existing
-        /// value unchanged.
+        /// Value 132, the last of the original members; those appended below start at 133 and
+        /// leave every existing value unchanged.
         /// </summary>
         A3TotalColor,
         /// <summary>

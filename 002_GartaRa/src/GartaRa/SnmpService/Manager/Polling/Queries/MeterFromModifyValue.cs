@@ -21,7 +21,7 @@ public class MeterFromModifyValue : IPollQuery
     public MeterFromModifyValue(EventLog eventLog, PollTaskDefinition task)
     {
         _eventLog = eventLog;
-        // Only meter tasks carry a ModifyValueConfig, so any other task type is rejected before
+        // Only ModifyValue tasks carry a ModifyValueConfig, so any other task type is rejected before
         // the config is read.
         if (task.Type != PollTaskType.ModifyValue)
         {
