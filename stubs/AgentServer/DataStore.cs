@@ -125,8 +125,13 @@ namespace AgentServer
         {
             lock (_modelsLock)
             {
-                return RegisteredModels().Concat(Read<ModelsJson>("models.json").Models).FirstOrDefault(m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey);
+                return RegisteredModels().Concat(Read<ModelsJson>("models.json").Models).FirstOrDefault(IsModel(manufacturerId, modelKey));
             }
+        }
+
+        private static Func<ModelEntry, bool> IsModel(int manufacturerId, string modelKey)
+        {
+            return m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey;
         }
 
         private List<ModelEntry> RegisteredModels()
@@ -145,10 +150,10 @@ namespace AgentServer
             lock (_modelsLock)
             {
                 var models = RegisteredModels();
-                var model = models.FirstOrDefault(m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey);
+                var model = models.FirstOrDefault(IsModel(manufacturerId, modelKey));
                 if (model == null)
                 {
-                    model = Read<ModelsJson>("models.json").Models.FirstOrDefault(m => m.ManufacturerId == manufacturerId && m.FullModelKey == modelKey)
+                    model = Read<ModelsJson>("models.json").Models.FirstOrDefault(IsModel(manufacturerId, modelKey))
                         ?? new ModelEntry { ManufacturerId = manufacturerId, FullModelKey = modelKey, Tasks = new JsonArray() };
                     models.Add(model);
                 }
