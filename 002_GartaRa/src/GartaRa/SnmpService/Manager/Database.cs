@@ -31,8 +31,8 @@ namespace GartaRa.SnmpService.Manager {
             } 
         }
         /// <summary>
-        /// Starts true and is cleared only by GetConnectionString when the file is absent. No shown
-        /// code sets it back to true.
+        /// Starts true, is cleared by GetConnectionString when the file is absent, and is set back
+        /// to true once RecreateDbIfNeeded has rebuilt the tables.
         /// </summary>
         private bool _validDbStructure = true;
 
@@ -174,6 +174,7 @@ namespace GartaRa.SnmpService.Manager {
             Version agentVersion = GetAgentVersion();
             DropCreateDatabase(Connection);
             SaveDbVersion(Connection, agentVersion);
+            _validDbStructure = true;
         }
 
         /// <summary>
@@ -627,13 +628,13 @@ PRAGMA foreign_keys = ON;";
         }
 
         /// <summary>
-        /// Unlike RecreateDbIfNeeded, this drops before reading the agent version. The read then
-        /// finds an empty Versions table, and the executing assembly version is saved.
+        /// Like RecreateDbIfNeeded, this reads the agent version before the drop, so the stored
+        /// value is saved again.
         /// </summary>
         public void Cleanup()
         {
-            DropCreateDatabase(Connection);
             Version agentVersion = GetAgentVersion();
+            DropCreateDatabase(Connection);
             SaveDbVersion(Connection, agentVersion);
         }
     }
