@@ -34,6 +34,7 @@ namespace GartaRa.SnmpService.Manager
         /// </summary>
         public DiscoveredPrinter GetPrinter(IPAddress ip)
         {
+            lock (_database)
             using (var command = _database.Connection.CreateCommand())
             {
                 command.CommandText = @"SELECT ID, ipAddress, hidden, macAddress, community, discoveryId, discoveryTime, sysObjectId, description, printerKey, snmpVersion, contextName, snmp3Auth, snmp3Priv
@@ -93,6 +94,7 @@ namespace GartaRa.SnmpService.Manager
 
         public int GetAllDiscoveredPrintersCount()
         {
+            lock (_database)
             using (var command = _database.Connection.CreateCommand())
             {
                 command.CommandText = @"SELECT count(ID) FROM DiscoveredPrinter LIMIT 1";
@@ -110,6 +112,7 @@ namespace GartaRa.SnmpService.Manager
         /// </summary>
         public List<DiscoveredPrinterWithPoll> GetDiscoveriesWithPollData(int skip, int take)
         {
+            lock (_database)
             using (var command = _database.Connection.CreateCommand())
             {
                 // The b.ID alias keeps the poll row's ID apart from a.ID, so "ID" resolves to the
@@ -240,6 +243,7 @@ namespace GartaRa.SnmpService.Manager
         /// </summary>
         public List<DiscoveredPrinter> GetAllPrinters()
         {
+            lock (_database)
             using (var command = _database.Connection.CreateCommand())
             {
                 command.CommandText = @"SELECT ID, ipAddress, hidden, macAddress, community, discoveryId, discoveryTime, sysObjectId, description, printerKey, snmpVersion, contextName, snmp3Auth, snmp3Priv
@@ -262,6 +266,7 @@ namespace GartaRa.SnmpService.Manager
 
         public List<DiscoveredPrinter> GetVisibleDiscoveries()
         {
+            lock (_database)
             using (var command = _database.Connection.CreateCommand())
             {
                 command.CommandText = @"SELECT ID, ipAddress, hidden, macAddress, community, discoveryId, discoveryTime, sysObjectId, description, printerKey, snmpVersion, contextName, snmp3Auth, snmp3Priv
@@ -434,6 +439,7 @@ namespace GartaRa.SnmpService.Manager
         /// </summary>
         public DiscoveredPrinter GetPrinterById(long printerId)
         {
+            lock (_database)
             using (var command = _database.Connection.CreateCommand())
             {
                 command.CommandText = @"SELECT ID, ipAddress, hidden, macAddress, community, discoveryId, discoveryTime, sysObjectId, description, printerKey, snmpVersion, contextName, snmp3Auth, snmp3Priv

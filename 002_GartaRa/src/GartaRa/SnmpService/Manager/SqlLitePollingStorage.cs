@@ -16,8 +16,8 @@ namespace GartaRa.SnmpService.Manager
 {
 	/// <summary>
 	/// This class implements IPollingStorage on top of one shared IDatabase connection. Every
-	/// command is created from _database.Connection. Writes lock on _database, while reads run
-	/// without the lock.
+	/// command is created from _database.Connection. Reads and writes lock on _database, so a read
+	/// never runs on the connection while a save holds its transaction open.
 	/// </summary>
 	public class SqlLitePollingStorage : IPollingStorage
 	{
@@ -42,16 +42,18 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public PrinterPollResult GetLastPolled(IPAddress ip, byte[] macData)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				// A NULL @macAddress makes the MAC condition true for every row, so the MAC filter
-				// is optional and only the IP address has to match. The query has no ORDER BY, and
+				// is optional and only the IP address has to match. The newest row comes first, and
 				// only the first row read is returned.
 				cmd.CommandText = @"SELECT * FROM PolledPrinter
-                                    WHERE IpAddress = @ipAddress and (@macAddress IS NULL OR MacAddress = @macAddress)";
+                                    WHERE IpAddress = @ipAddress and (@macAddress IS NULL OR MacAddress = @macAddress)
+                                    ORDER BY ID DESC";
 				bool isIP6 = ip.AddressFamily == AddressFamily.InterNetworkV6;
 				var paramIp = new SqliteParameter("@ipAddress", SqliteType.Blob, isIP6 ? 16 : 4){Value = ip.GetAddressBytes()};
-				var paramMurc = new SqliteParameter("@macAddress", SqliteType.Blob, 6){Value = macData};
+				var paramMurc = new SqliteParameter("@macAddress", SqliteType.Blob, 6){Value = (object)macData ?? DBNull.Value};
 
 				cmd.Parameters.Add(paramIp);
 				cmd.Parameters.Add(paramMurc);
@@ -67,6 +69,7 @@ namespace GartaRa.SnmpService.Manager
 
 		public PrinterPollResult GetPolledPrinterById(long id)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				// The columns in this list are read by name, so their order does not matter to the
@@ -128,7 +131,8 @@ namespace GartaRa.SnmpService.Manager
 			// Columns are read by name, not by position. This lets both the SELECT * queries and
 			// the explicit column list in GetPolledPrinterById feed the same materializer.
 			// MacAddresses is rebuilt by splitting on single spaces, which mirrors the
-			// String.Join(" ") in SavePolledPrinter.
+			// String.Join(" ") in SavePolledPrinter; an empty list comes back empty. A NULL isColor
+			// (colour mode unknown) stays null.
 			var result = new PrinterPollResult(pollId, printerId, ipAddress, community)
 				{
 					Id = rdr.Get<long>("ID"),
@@ -136,11 +140,11 @@ namespace GartaRa.SnmpService.Manager
 					PrinterKey = rdr.Get<string>("printerKey"),
 					SerialNumber = rdr.Get<string>("serialNumber"),
 					MacAddress = new PhysicalAddress(rdr.Get<byte[]>("macAddress")),
-					MacAddresses = rdr.Get<string>("macAddresses").Split(' '),
+					MacAddresses = rdr.Get<string>("macAddresses").Split(' ', StringSplitOptions.RemoveEmptyEntries),
 					Name = rdr.Get<string>("printerName"),
 					Manufacturer = rdr.Get<string>("printerManufacturer"),
 					Technology = rdr.Get<int>("printerTechnology"),
-					IsColor = rdr.Get<byte>("isColor") == 1,
+					IsColor = rdr.Get<bool?>("isColor"),
 					Model = rdr.Get<string>("model"),
 					Firmware = rdr.Get<string>("firmware"),
 					PrintTotal = rdr.Get<long?>("printTotal"),
@@ -257,6 +261,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public List<PrinterCover> GetCovers(long? id)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"select ID, polledPrinterID, status, description 
@@ -288,6 +293,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public List<PrinterInputTray> GetInputTrays(long? id)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"select ID, polledPrinterID, units, status, currentCapacity, maxCapacity, mediaName, description
@@ -323,6 +329,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public List<PrinterOutputTray> GetOutputTrays(long? id)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"select ID, polledPrinterID, units, status, remainingCapacity, maxCapacity, description
@@ -357,6 +364,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public List<PrinterSupply> GetSupplies(long? id)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"SELECT ID, polledPrinterID, supplyIndex, markerIndex, colorantIndex, colorantValue, class, type, description, units, maxCapacity, level
@@ -396,6 +404,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public List<PrinterAlert> GetAlerts(long? id)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"select ID, polledPrinterID, alertIndex, alertSeverityLevel, alertTrainingLevel, alertGroup, alertGroupIndex, alertLocation, alertCode, alertDescription, alertTime
@@ -447,6 +456,7 @@ namespace GartaRa.SnmpService.Manager
 
 		public Poll GetLastPollBefore(DateTime beforeDate)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				// The strict "<" excludes a poll whose endDate equals beforeDate. With descending
@@ -474,6 +484,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public PrinterPollResult GetPolling(Poll poll, DiscoveredPrinter printer)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"SELECT ID
@@ -498,6 +509,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public List<PrinterPollResult> GetPolledPrinters(long pollId)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"SELECT * FROM PolledPrinter WHERE pollID = @pollID";
@@ -525,6 +537,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public List<MeterEvent> GetEventsFor(long printerPollId)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"select ID, polledPrinterID, status, type, name, oid, details
@@ -571,7 +584,7 @@ namespace GartaRa.SnmpService.Manager
 			// Locking on the shared IDatabase instance serializes this method with MarkAsSent and
 			// with any other code that locks the same instance. That keeps each INSERT and its
 			// last_insert_rowid() from interleaving with another writer's insert on the same
-			// connection. The read methods do not take this lock.
+			// connection. The read methods take this lock too.
 			lock (_database)
 			{
 				// The parent row must be inserted first, because every child row below is keyed on
@@ -926,6 +939,7 @@ namespace GartaRa.SnmpService.Manager
 		/// </summary>
 		public Poll GetPollById(long id)
 		{
+			lock (_database)
 			using (var cmd = _database.Connection.CreateCommand())
 			{
 				cmd.CommandText = @"select ID, startDate, endDate, reportDate

@@ -21,6 +21,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
 
         public _valrevel.SnmpReportDto.MibReportDto Get(Guid id)
         {
+            lock (_database)
             using (var cmd = _database.Connection.CreateCommand())
             {
                 cmd.CommandText =
@@ -44,6 +45,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
 
         public List<_valrevel.SnmpReportDto.MibReportDto> GetPolledPrinters(long pollId)
         {
+            lock (_database)
             using (var cmd = _database.Connection.CreateCommand())
             {
                 cmd.CommandText = "SELECT * FROM MibwalkResults WHERE pollID = @pollID";
@@ -75,6 +77,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
 
         public void Save(Data.CollectedData.IPoll poll, _valrevel.SnmpReportDto.MibReportDto mibReport)
         {
+            lock (_database)
             using (var cmd = _database.Connection.CreateCommand())
             {
                 cmd.CommandText = @"INSERT INTO MibwalkResults 
