@@ -50,9 +50,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
         public ISnmpMessage Query(ObjectIdentifier oid)
         {
             Log.Debug($"Querying {_ip} {oid}");
-            var message = Get(new Variable(oid));
-            _result.Add(message);
-            return message;
+            return Get(new Variable(oid));
         }
 
         public List<ISnmpMessage> QueryList(ObjectIdentifier oid)
@@ -71,9 +69,10 @@ namespace GartaRa.SnmpService.TransactionalPolling
                 // If the response OID is not a child of the search OID we must have made it to the end of the list.
                 var snmpMessage = GetNext(currentOid);
                 var lastOid = snmpMessage.Pdu().Variables[0];
-                // The walk ends at the first OID outside the requested subtree, and that response
-                // is not kept in the returned list.
-                isMoreToBeDone = lastOid.Id.IsEqualOrChildOf(oid) && !ReferenceEquals(lastOid, currentOid);
+                // The walk ends at the first OID outside the requested subtree, or at a reply
+                // that repeats the requested OID (end of the MIB view), and that response is not
+                // kept in the returned list.
+                isMoreToBeDone = lastOid.Id.IsEqualOrChildOf(oid) && lastOid.Id != currentOid.Id;
                 if (isMoreToBeDone)
                 {
                     result.Add(snmpMessage);
@@ -83,8 +82,6 @@ namespace GartaRa.SnmpService.TransactionalPolling
                     _printerCredentials.SetLastResponseMessage(snmpMessage);
                 }
             }
-
-            _result.AddRange(result);
 
             return result;
         }

@@ -76,8 +76,9 @@ namespace GartaRa.SnmpService.Manager.Polling
                 var response = GetNext(requestOid);
                 var resultOid = response.Pdu().Variables[0];
                 // The requested OID itself counts as inside the subtree, because IsEqualOrChildOf
-                // accepts equality.
-                next = resultOid.Id.IsEqualOrChildOf(oid) && !ReferenceEquals(resultOid, requestOid);
+                // accepts equality; a reply that repeats the requested OID (end of the MIB view)
+                // ends the walk.
+                next = resultOid.Id.IsEqualOrChildOf(oid) && resultOid.Id != requestOid.Id;
                 if (next)
                 {
                     result.Add(response);
