@@ -108,7 +108,7 @@ namespace GartaRa.SnmpService.Manager.Discoverer
                 // Blocks this I/O callback thread for PacketDelay on every packet.
                 Thread.Sleep(PacketDelay);
 
-                IPEndPoint ep = new IPEndPoint(ip, 161);
+                IPEndPoint ep = new IPEndPoint(ip, Port);
 
                 SnmpDiscoveryRequest req = new SnmpDiscoveryRequest(ep, Version, Community);
 
@@ -123,8 +123,8 @@ namespace GartaRa.SnmpService.Manager.Discoverer
                     Log.Debug($"Sending request {ep}...");
                     // req becomes the AsyncState of the next callback, which logs its address and
                     // request id.
-                    Socket.BeginSend(request.Bytes, request.Bytes.Length, ep, SendCallback, req);
-                    DiscoveryResult.BytesSent += request.Bytes.Length;
+                    Socket.BeginSend(req.Bytes, req.Bytes.Length, ep, SendCallback, req);
+                    DiscoveryResult.BytesSent += req.Bytes.Length;
                 }
                 catch (Exception ex)
                 {
@@ -236,6 +236,8 @@ namespace GartaRa.SnmpService.Manager.Discoverer
             }
 
             IsRunning = true;
+            // Set by the send chain of this run; a run before this one left it true.
+            SendingComplete = false;
             Cancellation = cancellation;
 
             DiscoveryResult = new BlockingDiscovererResult();
@@ -257,16 +259,18 @@ namespace GartaRa.SnmpService.Manager.Discoverer
                 {
                     // An address whose first send throws is skipped after 200 ms. The first
                     // address that succeeds starts the send chain.
+                    var chainStarted = false;
                     do
                     {
                         try
                         {
-                            IPEndPoint ep = new IPEndPoint(Addresses.Current, 161);
+                            IPEndPoint ep = new IPEndPoint(Addresses.Current, Port);
 
                             SnmpDiscoveryRequest request = new SnmpDiscoveryRequest(ep, Version, Community);
                             _packageSendTime = new Stopwatch();
                             _packageSendTime.Start();
                             Socket.BeginSend(request.Bytes, request.Bytes.Length, ep, SendCallback, request);
+                            chainStarted = true;
                             DiscoveryResult.BytesSent += request.Bytes.Length;
                             break;
                         }
@@ -277,6 +281,12 @@ namespace GartaRa.SnmpService.Manager.Discoverer
                             Thread.Sleep(200);
                         }
                     } while (Addresses.MoveNext());
+
+                    // With no send chain, nothing else ends the wait below.
+                    if (!chainStarted)
+                    {
+                        SendingComplete = true;
+                    }
 
                     // Retried without limit until a receive is pending.
                     while (true)
