@@ -57,7 +57,7 @@ namespace Lextm.SharpSnmpLib.Security
             AuthenticationProvider = auth;
         }
 
-        internal IAuthenticationProvider AuthenticationProvider { get; }
+        public IAuthenticationProvider AuthenticationProvider { get; }
     }
 
     /// <summary>AES-128 in CFB-128 mode (RFC 3826).</summary>

@@ -54,7 +54,7 @@ namespace GartaRa.SnmpService.Manager
         /// <summary>
         ///  Context name for SNMP v3, default is empty string
         /// </summary>
-        public string ContextName { get; private set; }
+        public string ContextName { get; private set; } = "";
 
         /// <summary>
         /// Auth protocol indicator that works
@@ -292,9 +292,14 @@ namespace GartaRa.SnmpService.Manager
                     ).GetResponse(2500, new IPEndPoint(IpAddress, Port));
                 }
 
+                // A mode without privacy gets no privacy parameters back, and one without
+                // authentication no authentication parameters either; an agent refusing such a
+                // mode answers with a report.
+                var noPrivacy = privacy is DefaultPrivacyProvider;
+                var noAuthentication = noPrivacy && ((DefaultPrivacyProvider)privacy).AuthenticationProvider is DefaultAuthenticationProvider;
                 if (report.Pdu().ErrorStatus.ToErrorCode() != ErrorCode.NoError ||
-                    report.Parameters.AuthenticationParameters == OctetString.Empty ||
-                    report.Parameters.PrivacyParameters == OctetString.Empty)
+                    (report.Parameters.AuthenticationParameters == OctetString.Empty && (!noAuthentication || report is ReportMessage)) ||
+                    (report.Parameters.PrivacyParameters == OctetString.Empty && !noPrivacy))
                     return false;
 
                 LastResponseMessage = report;
