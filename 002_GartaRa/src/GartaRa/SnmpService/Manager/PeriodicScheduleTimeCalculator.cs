@@ -38,14 +38,16 @@ namespace GartaRa.SnmpService.Manager
             DateTime nextEnds = next.Date + config.ActiveTo.TimeOfDay;
 
             // Example: frequency 1h, window 08:00-18:00. From Tue 17:30 the step gives 18:30,
-            // which is past the end on the same date, so the result is Wed 08:00.
+            // which is past the end on the same date, so the result is Wed 08:00. A step that is
+            // not after now (a daily step from one period before now, in the evening) has missed
+            // that date's window too, so it also moves to the next day.
             if (next < nextStart)
             {
                 next = nextStart;
             }
             else if (next > nextEnds)
             {
-                if (next.Date == dateFrom.Value.Date)
+                if (next.Date == dateFrom.Value.Date || next <= now)
                     next = nextStart.AddDays(1);
                 else
                     next = nextStart;
