@@ -38,7 +38,10 @@ public class DottraceProfiler
         }
         catch (Exception ex)
         {
+            // Not marked running, so StopProfiling has no timer to stop and a later start tries
+            // again.
             Log.Error("DotTrace profiler failed to start", ex);
+            return;
         }
 
         _isRunning = true;

@@ -63,16 +63,24 @@ namespace GartaRa.SnmpService.Manager.Profiler
         {
             // The process id in the file name keeps concurrent processes from overwriting each
             // other's file.
-            var path = Path.Combine(_dataDir, $@"profiler_{Process.GetCurrentProcess().Id}.json");
+            var path = Path.Combine(_dataDir, $@"profiler_{Environment.ProcessId}.json");
 
-            File.WriteAllText(path, ToString());
+            // Runs on a timer thread, where an exception would end the process: a data directory
+            // that cannot be written skips this save, and the next tick tries again.
+            try
+            {
+                File.WriteAllText(path, ToString());
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void EnvironmentPoll()
         {
             try
             {
-                var process = Process.GetCurrentProcess();
+                using var process = Process.GetCurrentProcess();
                 var currentTime = process.TotalProcessorTime;
                 // CPU time used since the previous poll, e.g. 12.9 s - 12.4 s = 0.5 s over one 10
                 // s interval. The first poll counts everything since process start, because the
