@@ -65,20 +65,22 @@ namespace GartaRa.SnmpService.Manager.Tasks
                     _managerThread.ThreadState == ThreadState.WaitSleepJoin)
                 {
                     // RunTasks clears this flag only after every worker has stopped and
-                    // OnListFinished has run, which ends the spin below.
+                    // OnListFinished has run, which ends the spin below. A manager thread already
+                    // past that point ends it by setting Done; the flag is cleared here then.
                     Terminating = true;
                     Log.Debug("Closing taskmgr threads...");
-                    while (Terminating)
+                    while (Terminating && !Done)
                     {
                         Thread.Sleep(50);
                     }
+                    Terminating = false;
                     Log.Debug("Closed taskmgr threads...");
                 }
             }
             
            // OnListTerminated runs on the caller's thread after the wait, whether or not the
-           // manager thread was running.
-           if (_tasks.OnListTerminated != null)
+           // manager thread was running; before any tasklist has started there is none to call.
+           if (_tasks?.OnListTerminated != null)
            {
                Log.Debug("onTerminated()...");
                _tasks.OnListTerminated();
@@ -116,6 +118,8 @@ namespace GartaRa.SnmpService.Manager.Tasks
                 // Returns once every worker has set its event, meaning the enumerator is exhausted
                 // or Terminating was seen.
                 WaitHandle.WaitAll(resetEvents);
+                // Every worker has set its event, so none is used again.
+                Array.ForEach(resetEvents, e => e.Dispose());
 
                 _iter = null;
                 Log.Info("Finished running tasklist");
