@@ -42,8 +42,8 @@ namespace GartaRa.SnmpService
             // Read once before the work starts, so a single send never mixes the two paths.
             var useGrpc = _environmentSettings.Settings.Connection.UseGrpc;
             // Storage access and uploads are synchronous, so the work runs as a task. A null
-            // result from the busy check also overwrites _sendingResult.
-            _sendingResult = await TaskExtentions.PreserveStackTrace(Task.Factory.StartNew(() =>
+            // result from the busy check keeps the running send's status in _sendingResult.
+            var sendingResult = await TaskExtentions.PreserveStackTrace(Task.Factory.StartNew(() =>
             {
                 var reportingJobId = Guid.NewGuid();
 
@@ -86,7 +86,8 @@ namespace GartaRa.SnmpService
                     Log.Info("Report sending end");
                 }
             }));
-            return _sendingResult;
+            _sendingResult = sendingResult ?? _sendingResult;
+            return sendingResult;
         }
 
         public ReportingStatus GetStatus()
@@ -138,8 +139,9 @@ namespace GartaRa.SnmpService
             // upload.
             using (new ElapsedTimeProfiler(span => { _profiler.Report.WcfTime.AddSample(new TimeSpanSample(span)); }))
             {
-                // A new channel is opened on every send, to a fixed local address.
-                var channel = Grpc.Net.Client.GrpcChannel.ForAddress("http://localhost:5001/report");
+                // A new channel is opened on every send, to a fixed local address, and disposed
+                // after it.
+                using var channel = Grpc.Net.Client.GrpcChannel.ForAddress("http://localhost:5001/report");
                 var client = new CloudMibwalk.CloudMibwalkClient(channel);
 
                 // Guids are sent as strings. Timestamp.FromDateTime throws for DateTime values

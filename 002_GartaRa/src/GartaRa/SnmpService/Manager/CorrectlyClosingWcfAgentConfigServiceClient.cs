@@ -143,9 +143,10 @@ namespace GartaRa.SnmpService.Manager
         }
 
         /// <summary>
-        /// Runs one call on a fresh client. EndpointNotFoundException becomes
-        /// CannotConnectToTheServerException, carrying the endpoint address once a client exists;
-        /// any other exception aborts the client and is rethrown unchanged.
+        /// Runs one call on a fresh client, closed after a successful call. EndpointNotFoundException
+        /// aborts the client and becomes CannotConnectToTheServerException, carrying the endpoint
+        /// address once a client exists; any other exception aborts the client and is rethrown
+        /// unchanged.
         /// </summary>
         private TResult UseServiceClient<TResult>(Func<IAgentConfigService, TResult> action)
         {
@@ -155,7 +156,9 @@ namespace GartaRa.SnmpService.Manager
             {
                 client = GetConnection();
                 var wcfClient = (IAgentConfigService)client;
-                return action(wcfClient);
+                var result = action(wcfClient);
+                client.Close();
+                return result;
             }
             catch (EndpointNotFoundException e)
             {
@@ -165,6 +168,7 @@ namespace GartaRa.SnmpService.Manager
                     throw new CannotConnectToTheServerException(e);
                 }
                 
+                client.Abort();
                 throw new CannotConnectToTheServerException($"Cannot connect to {client.Endpoint.Address}", e);
 
             }
