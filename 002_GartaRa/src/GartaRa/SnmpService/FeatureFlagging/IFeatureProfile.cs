@@ -43,7 +43,7 @@ namespace GartaRa.SnmpService.FeatureFlagging
 
         public override int GetHashCode()
         {
-            return _feature?.GetHashCode() ?? 0;
+            return _feature?.GetHashCode(StringComparison.OrdinalIgnoreCase) ?? 0;
         }
 
         public override string ToString()

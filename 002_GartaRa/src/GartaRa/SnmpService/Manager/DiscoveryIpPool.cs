@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using GartaRa.Data.CollectedData;
 
@@ -94,8 +95,9 @@ namespace GartaRa.SnmpService.Manager
                     }
 
                     // hostname or IP
-                    var addresses = GetHostAddressesTimed(dns, TimeSpan.FromSeconds(10));
-                    // Only the first resolved address is used, as a one-address pool.
+                    // Only the first resolved IPv4 address is used, as a one-address pool: discovery
+                    // probes IPv4 addresses alone.
+                    var addresses = GetHostAddressesTimed(dns, TimeSpan.FromSeconds(10)).Where(a => a.AddressFamily == AddressFamily.InterNetwork).ToArray();
                     if (addresses.Any())
                     {
                         list.Add(new IpPool(addresses.First().GetAddressBytes(), addresses.First().GetAddressBytes()));

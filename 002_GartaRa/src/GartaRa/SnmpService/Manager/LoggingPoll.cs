@@ -138,9 +138,9 @@ namespace GartaRa.SnmpService.Manager
 
                 using (SqliteCommand command = _database.Connection.CreateCommand())
                 {
-                    // For each discoveredPrinterID, the two rows with the latest MeterTime are
-                    // kept.
-                    command.CommandText = @"DELETE FROM PolledPrinter WHERE ID != @currentPollId AND ID != @previousPollId AND ID NOT IN (
+                    // The rows of the current and previous polls are kept, and for each
+                    // discoveredPrinterID the two rows with the latest MeterTime.
+                    command.CommandText = @"DELETE FROM PolledPrinter WHERE pollID != @currentPollId AND pollID != @previousPollId AND ID NOT IN (
                         SELECT a.ID FROM PolledPrinter a WHERE a.ID IN (
                                 SELECT b.ID FROM PolledPrinter b WHERE b.discoveredPrinterID = a.discoveredPrinterID ORDER BY b.MeterTime DESC LIMIT 2
                             )

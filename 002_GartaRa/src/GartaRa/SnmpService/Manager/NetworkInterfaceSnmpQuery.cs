@@ -92,11 +92,11 @@ namespace GartaRa.SnmpService.Manager
             PhysicalAddress physicalAddress = null;
 
             var result = snmpChannel.GetSubtree(_interfaceTypeOid).Resolve(new Variable[] { });
-            // The index comes from list position and not from the variable's OID. With 3 rows, the
-            // last row is read as index 3 and the first as 1.
-            uint index = (uint)result.Count;
             foreach (var pair in result.Reverse())
             {
+                // As in GetEthernetMacAddresses, the ifIndex is the last sub-identifier of the
+                // ifType OID, so rows need not be numbered 1..n.
+                uint index = pair.Id.ToNumerical().Last();
                 ISnmpData data = pair.Data;
                 // The TypeCode check keeps IsEthernetType from throwing on other data types.
                 if (data.TypeCode == SnmpType.Integer32 && IsEthernetType(data))
@@ -127,8 +127,6 @@ namespace GartaRa.SnmpService.Manager
                         break;
                     }
                 }
-
-                index--;
             }
 
             // Returns null, not PhysicalAddress.None, when no Ethernet address was found.

@@ -46,7 +46,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
                 // path.
                 var captureMibDeviceIps = pollingConfiguration.LocationConfig.CaptureMibDeviceIps ?? "";
 
-                if (captureMibDeviceIps.Contains(printer.IpAddress.ToString()))
+                if (captureMibDeviceIps.Split(new char[] { '\r', '\n', ' ', ',', ';' }).Any(i => i == printer.IpAddress.ToString() || i.StartsWith(printer.IpAddress + "@")))
                 {
                     // An entry may name a walk root for its device; see ParsePollRoot.
                     var root = ParsePollRoot(captureMibDeviceIps, printer.IpAddress.ToString());
