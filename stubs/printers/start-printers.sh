@@ -3,7 +3,8 @@
 # its loopback address. Needs root (port 161); snmpsimd drops to nobody:nogroup after binding.
 #   127.0.0.11  colour printer (colour/public.snmprec), v3 auth SHA, priv AES-128
 #   127.0.0.12  mono printer   (mono/public.snmprec),   v3 auth MD5, priv DES
-# v1/v2c community "public"; v3 user "gartara", auth "gartaAuth2024", priv "gartaPriv2024".
+# v1/v2c community "public"; v3 user "gartara", auth "gartaAuth2024", priv "gartaPriv2024"; v3 user
+# "gartaraauth" with the same auth and no privacy; v3 user "gartaranone" with neither.
 # Usage: start-printers.sh [stop]     (pid and log files in $PRINTERS_RUN_DIR, default /tmp/gartara-printers)
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"
@@ -44,6 +45,8 @@ start() { # name address auth-proto priv-proto
         --agent-udpv4-endpoint="$address:161" \
         --v3-user=gartara --v3-auth-key=gartaAuth2024 --v3-auth-proto="$3" \
         --v3-priv-key=gartaPriv2024 --v3-priv-proto="$4" \
+        --v3-user=gartaraauth --v3-auth-key=gartaAuth2024 --v3-auth-proto="$3" \
+        --v3-user=gartaranone \
         --process-user=nobody --process-group=nogroup \
         --logging-method=file:"$run/$name.log" >"$run/$name.out" 2>&1 &
     echo $! >"$run/$name.pid"
