@@ -3,12 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using GartaRa.Data.CollectedData;
+using GartaRa.Data.Remote;
 using GartaRa.SnmpService;
 using GartaRa.SnmpService.Manager;
+using GartaRa.SnmpService.Manager.Discoverer;
 using GartaRa.SnmpService.Manager.Profiler;
 using GartaRa.SnmpService.Remote;
+using Lextm.SharpSnmpLib;
+using Lextm.SharpSnmpLib.Messaging;
 using QuaroRen.Monads;
 using Server.Data.Dto;
 using Xunit;
@@ -83,6 +88,35 @@ namespace GartaRa.Tests
             Assert.Equal(Snmp3AuthProtocol.MD5, printers[1].Snmp3Auth);
             Assert.Equal(Snmp3PrivProtocol.DES, printers[1].Snmp3Priv);
             Assert.Equal("", printers[1].ContextName);
+        }
+
+        [Fact]
+        public void V3FindsAModeWithoutPrivacyAndOneWithoutAuthentication()
+        {
+            // The stand-in printers' users "gartaraauth" (auth, no privacy) and "gartaranone"
+            // (neither), with the location's passwords.
+            var location = new CloudMibwalkApi(SystemSettings.GetCloudMibwalkApiUrl(false).ToString(), new AgentProxySettings().CreateDefaultProxySettings()).GetLocationSettings(StandIns.LocationId);
+            var mono = IPAddress.Parse("127.0.0.12");
+            foreach (var (user, auth) in new[] { ("gartaraauth", Snmp3AuthProtocol.MD5), ("gartaranone", Snmp3AuthProtocol.No) })
+            {
+                // As PollingScanner builds a v3 printer's credentials.
+                var report = Messenger.GetNextDiscovery(SnmpType.GetRequestPdu).GetResponse(2500, new IPEndPoint(mono, 161));
+                var credentials = new SnmpCredentials(VersionCode.V3, null, mono, report);
+
+                Assert.True(credentials.FindAuthMode(user, location.UsmPrivPasswordHash, location.UsmAuthPasswordHash, location.UsmPrivPasswordSalt, location.UsmAuthPasswordSalt, null, null), user);
+                Assert.Equal((auth, Snmp3PrivProtocol.None), (credentials.Snmp3Auth.Value, credentials.Snmp3Priv.Value));
+            }
+        }
+
+        [Fact]
+        public void TheDiscovererSendsToItsPort()
+        {
+            using var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            var port = ((IPEndPoint)listener.Client.LocalEndPoint).Port;
+
+            BlockingDiscoverer.Factory.Create(VersionCode.V2, "public", port, TimeSpan.Zero).Discover(new[] { IPAddress.Loopback }, CancellationToken.None);
+
+            Assert.True(listener.Available > 0, "nothing reached port " + port);
         }
 
         [Fact]

@@ -146,6 +146,17 @@ namespace GartaRa.Tests
             Assert.Equal((StandIns.LocationId, "Stand-in Office", "Stand-in Company"), (info.Id, info.Name, info.CompanyName));
             Assert.Throws<ProvidedLocationIdIsInvalid>(() => service.ValidateConnection(new AgentConnectionSettings { LocationId = Guid.NewGuid(), UseSSL = false, Proxy = new AgentProxySettings() }));
             Assert.Throws<LocationIdHasNotBeenSpecified>(() => service.ValidateConnection(new AgentConnectionSettings()));
+
+            // The SOAP form of the location (the server's LocationDto(Location)) carries its salt.
+            _standIns.EditData("locations.json", "\"UsmPasswordSalt\": null", "\"UsmPasswordSalt\": \"c2FsdA==\"");
+            try
+            {
+                Assert.Equal("c2FsdA==", new CorrectlyClosingWcfAgentConfigServiceClient(() => false).GetLocationSettings(StandIns.LocationId).UsmPasswordSalt);
+            }
+            finally
+            {
+                _standIns.EditData("locations.json", "\"UsmPasswordSalt\": \"c2FsdA==\"", "\"UsmPasswordSalt\": null");
+            }
         }
     }
 }

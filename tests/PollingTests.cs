@@ -4,14 +4,17 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading;
+using System.Threading.Tasks;
 using GartaRa.Data.CollectedData;
 using GartaRa.Data.Remote;
 using GartaRa.SnmpService;
 using GartaRa.SnmpService.Manager;
+using GartaRa.SnmpService.Manager.Polling;
 using GartaRa.SnmpService.Manager.Profiler;
 using GartaRa.SnmpService.Remote;
 using GartaRa.SnmpService.TransactionalPolling;
 using _valrevel.ModelsDirectory.Api.Client;
+using Lextm.SharpSnmpLib;
 using Xunit;
 
 namespace GartaRa.Tests
@@ -37,6 +40,7 @@ namespace GartaRa.Tests
             public SqlLitePollingStorage PollingStorage;
             public SqliteMibwalkResultsRepository MibwalkResults;
             public AgentStatus AgentStatus;
+            public Profiler Profiler;
             public long PollId;
 
             /// <summary>The reading stored for the printer under this poll, or null.</summary>
@@ -90,6 +94,7 @@ namespace GartaRa.Tests
                 PollingStorage = pollingStorage,
                 MibwalkResults = mibwalkResultsRepository,
                 AgentStatus = agentStatus,
+                Profiler = profiler,
                 PollId = pollingStorage.GetLastPollBefore(DateTime.Now.AddMinutes(1)).Id.Value
             };
         }
@@ -139,6 +144,28 @@ namespace GartaRa.Tests
             Assert.Contains(monoEvents, e => e.Name == "PrinterTechnology" && e.Status == MeterStatus.Warning);
 
             Assert.False(run.AgentStatus.IsFirstRun);
+            // The poll's OID requests, summed over the printers.
+            Assert.DoesNotContain("\"Max\": 0,", run.Profiler.Polling.OidRequests.ToString());
+        }
+
+        [Fact]
+        public void AWalkEndsAtTheEndOfTheMibAndTheRecordingQueryRecordsEachAnswerOnce()
+        {
+            // The last subtree of the colour printer's MIB: the answer after its last OID repeats
+            // that OID as the end of the MIB view.
+            var tree = new ObjectIdentifier("1.3.6.1.4.1.641.99.4");
+            var credentials = new SnmpCredentials(VersionCode.V2, "public", Colour, null);
+            var recording = new MibRecordingSnmpQueryFactory(new QueryStatistics());
+            foreach (var query in new[] { new PrinterSnmpQuery.PrinterQueryFactory(new QueryStatistics()).Create(credentials), recording.Create(credentials) })
+            {
+                var walk = Task.Run(() => query.QueryList(tree));
+                Assert.True(walk.Wait(TimeSpan.FromSeconds(30)), "the walk did not end");
+                Assert.Equal(4, walk.Result.Count);
+            }
+
+            recording.Create(credentials).Query(new ObjectIdentifier("1.3.6.1.2.1.1.5.0"));
+            // The walk's four answers and the end of the MIB view, then the GET's answer.
+            Assert.Equal(6, recording.Result.Count);
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using GartaRa.SnmpService;
 using GartaRa.SnmpService.FeatureFlagging;
 using GartaRa.SnmpService.Manager;
+using GartaRa.SnmpService.Manager.Profiler;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -60,6 +61,19 @@ namespace GartaRa.Tests
             Assert.Equal("True", (string)configuration["IsProxyAuthenticationEnabled"]);
             Assert.Equal(new[] { "CORP", "user", "secret" }, new[] { (string)configuration["ProxyDomain"], (string)configuration["ProxyUsername"], (string)configuration["ProxyPassword"] });
             Assert.Null(configuration["Username"]);
+        }
+
+        [Fact]
+        public void AProfilerThatCannotSaveItsFileKeepsTheAgentRunning()
+        {
+            var missing = Path.Combine(Directory.CreateTempSubdirectory("gartara-profiler").FullName, "missing");
+            using var profiler = new Profiler(missing, new AgentStatus());
+
+            // The first save runs at once, on a timer thread.
+            profiler.Start();
+            Thread.Sleep(1000);
+
+            Assert.False(Directory.Exists(missing));
         }
 
         [Fact]
