@@ -47,7 +47,10 @@ namespace GartaRa.SnmpService.Manager
         /// </summary>
         protected string CurrentIp { get; set; }
 
-        protected int IpScanned { get; set; }
+        protected int IpScanned { get => _ipScanned; set => _ipScanned = value; }
+
+        // The polling threads count devices at once, so the increment is atomic.
+        private int _ipScanned;
 
         protected int IpCount { get; set; }
 
@@ -144,7 +147,7 @@ namespace GartaRa.SnmpService.Manager
             {
                 using (new ElapsedTimeProfiler(span => time = new TimeSpanSample(span)))
                 {
-                    IpScanned++;
+                    Interlocked.Increment(ref _ipScanned);
 
                     CurrentIp = printer.IpAddress.ToString();
 
