@@ -296,7 +296,7 @@ namespace GartaRa.SnmpService.Manager
                 // authentication no authentication parameters either; an agent refusing such a
                 // mode answers with a report.
                 var noPrivacy = privacy is DefaultPrivacyProvider;
-                var noAuthentication = noPrivacy && ((DefaultPrivacyProvider)privacy).AuthenticationProvider is DefaultAuthenticationProvider;
+                var noAuthentication = (privacy as DefaultPrivacyProvider)?.AuthenticationProvider is DefaultAuthenticationProvider;
                 if (report.Pdu().ErrorStatus.ToErrorCode() != ErrorCode.NoError ||
                     (report.Parameters.AuthenticationParameters == OctetString.Empty && (!noAuthentication || report is ReportMessage)) ||
                     (report.Parameters.PrivacyParameters == OctetString.Empty && !noPrivacy))
