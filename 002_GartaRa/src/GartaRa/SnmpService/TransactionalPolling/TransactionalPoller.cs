@@ -19,6 +19,11 @@ namespace GartaRa.SnmpService.TransactionalPolling
     /// </summary>
     public static class TransactionalPoller
     {
+        /// <summary>
+        /// What separates the entries of CaptureMibDeviceIps.
+        /// </summary>
+        private static readonly char[] CaptureListSeparators = { '\r', '\n', ' ', ',', ';' };
+
         private static readonly ILog Log = LogManager.GetLogger
             (MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -46,7 +51,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
                 // path.
                 var captureMibDeviceIps = pollingConfiguration.LocationConfig.CaptureMibDeviceIps ?? "";
 
-                if (captureMibDeviceIps.Split(new char[] { '\r', '\n', ' ', ',', ';' }).Any(i => i == printer.IpAddress.ToString() || i.StartsWith(printer.IpAddress + "@")))
+                if (captureMibDeviceIps.Split(CaptureListSeparators).Any(i => i == printer.IpAddress.ToString() || i.StartsWith(printer.IpAddress + "@")))
                 {
                     // An entry may name a walk root for its device; see ParsePollRoot.
                     var root = ParsePollRoot(captureMibDeviceIps, printer.IpAddress.ToString());
@@ -89,7 +94,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
 
         private static string ParsePollRoot(string ipConfig, string ipAddress)
         {
-            var ipAddresses = ipConfig.Split(new char[] { '\r', '\n', ' ', ',', ';' });
+            var ipAddresses = ipConfig.Split(CaptureListSeparators);
             foreach (var i in ipAddresses)
             {
                 if (i.Contains(ipAddress))
