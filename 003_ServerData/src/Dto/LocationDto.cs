@@ -150,41 +150,42 @@ namespace Server.Data.Dto
         }
 
         /// <summary>
-        /// l, l.Company and l.Discovery must be non-null, because they are dereferenced without
-        /// checks. Pooling, Reporting, Email and Contact are assigned by reference, not copied.
+        /// location, location.Company and location.Discovery must be non-null, because they are
+        /// dereferenced without checks. Pooling, Reporting, Email and Contact are assigned by reference,
+        /// not copied.
         /// </summary>
-        public LocationDto(Location l)
+        public LocationDto(Location location)
         {
-            Name = l.Name;
-            ResellerCode = l.ResellerCode;
-            this.Identifier = l.Identifier;
+            Name = location.Name;
+            ResellerCode = location.ResellerCode;
+            this.Identifier = location.Identifier;
             // Company is converted to its DTO form instead of being shared.
-            this.Company = new CompanyDto(l.Company);
-            this.Pooling = l.Pooling;
+            this.Company = new CompanyDto(location.Company);
+            this.Pooling = location.Pooling;
             // Discovery goes through ToDto, so its scan lists are copies.
-            this.Discovery = l.Discovery.ToDto();
-            this.Email = l.Email;
-            this.Reporting = l.Reporting;
-            this.Contact = l.Contact;
-            this.SmtpServer = l.SmtpServer;
-            this.SmtpPort = l.SmtpPort;
-            this.ThroughputUsage = l.ThroughputUsage;
-            this.Communities = l.Communities;
+            this.Discovery = location.Discovery.ToDto();
+            this.Email = location.Email;
+            this.Reporting = location.Reporting;
+            this.Contact = location.Contact;
+            this.SmtpServer = location.SmtpServer;
+            this.SmtpPort = location.SmtpPort;
+            this.ThroughputUsage = location.ThroughputUsage;
+            this.Communities = location.Communities;
             // ApiKey comes from the company, not from the location.
-            this.ApiKey = l.Company.ApiKey;
-            this.EnableTransactionalPolling = l.EnableTransactionalPolling;
-            this.UseTransactionalPollingResults = l.UseTransactionalPollingResults;
-            this.CaptureMibDeviceIps = l.CaptureMibDeviceIps;
-            this.EnableSnmp3 = l.EnableSnmp3;
-            this.UsmUsername = l.UsmUsername;
-            this.UsmPasswordHash = l.UsmPasswordHash;
-            this.UsmPasswordSalt = l.UsmPasswordSalt;
-            this.UsmPrivPasswordSalt = l.UsmPrivPasswordSalt;
-            this.UsmAuthPasswordSalt = l.UsmAuthPasswordSalt;
-            this.ContextName = l.ContextName;
-            this.UsmAuthPasswordHash = l.UsmAuthPasswordHash;
-            this.UsmPrivPasswordHash = l.UsmPrivPasswordHash;
-            this.SensitiveDataFilter = l.SensitiveDataFilter;
+            this.ApiKey = location.Company.ApiKey;
+            this.EnableTransactionalPolling = location.EnableTransactionalPolling;
+            this.UseTransactionalPollingResults = location.UseTransactionalPollingResults;
+            this.CaptureMibDeviceIps = location.CaptureMibDeviceIps;
+            this.EnableSnmp3 = location.EnableSnmp3;
+            this.UsmUsername = location.UsmUsername;
+            this.UsmPasswordHash = location.UsmPasswordHash;
+            this.UsmPasswordSalt = location.UsmPasswordSalt;
+            this.UsmPrivPasswordSalt = location.UsmPrivPasswordSalt;
+            this.UsmAuthPasswordSalt = location.UsmAuthPasswordSalt;
+            this.ContextName = location.ContextName;
+            this.UsmAuthPasswordHash = location.UsmAuthPasswordHash;
+            this.UsmPrivPasswordHash = location.UsmPrivPasswordHash;
+            this.SensitiveDataFilter = location.SensitiveDataFilter;
         }
 
         protected bool Equals(LocationDto other)

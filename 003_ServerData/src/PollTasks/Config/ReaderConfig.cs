@@ -42,8 +42,8 @@ namespace Server.Data.PollTasks.Config
         {
             // ToArray copies the matches first, because removing from the list while it is being
             // enumerated would throw.
-            var exisisting = this.PollTask.ConfigFields.Where(f => f.Name == name).ToArray();
-            foreach (var item in exisisting)
+            var existing = this.PollTask.ConfigFields.Where(f => f.Name == name).ToArray();
+            foreach (var item in existing)
             {
                 this.PollTask.ConfigFields.Remove(item);
             }
