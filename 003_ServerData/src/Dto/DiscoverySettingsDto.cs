@@ -45,7 +45,7 @@ namespace Server.Data.Dto
         public bool[] EnabledOnWeekdays => new[] { EnabledMon, EnabledTue, EnabledWed, EnabledThu, EnabledFri, EnabledSat, EnabledSun };
 
         [IgnoreDataMember]
-        public TimeSpan Frequency => new TimeSpan(0, (int)PeriodMin, 0);
+        public TimeSpan Frequency => new TimeSpan(0, PeriodMin, 0);
 
         /// <summary>
         /// Fixed at 10 and not serialized.

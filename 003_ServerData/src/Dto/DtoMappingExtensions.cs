@@ -11,7 +11,7 @@ namespace Server.Data.Dto
         /// </summary>
         public static DiscoverySettingsDto ToDto(this DiscoverySettings settings)
         {
-            var s = new DiscoverySettingsDto
+            return new DiscoverySettingsDto
                 {
                     ActiveFrom = settings.ActiveFrom,
                     ActiveTo = settings.ActiveTo,
@@ -26,8 +26,6 @@ namespace Server.Data.Dto
                     ScannedDnsNames = settings.ScannedDnsNames.ToList(),
                     PeriodMin = settings.PeriodMin
                 };
-
-            return s;
         }
 
         public static IpRangeDto ToDto(this IpRange range)

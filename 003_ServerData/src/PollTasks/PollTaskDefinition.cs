@@ -41,8 +41,7 @@ namespace Server.Data.PollTasks
         public virtual T GetConfig<T>()
             where T : ReaderConfig, new()
         {
-            var config = new T { PollTask = this };
-            return config;
+            return new T { PollTask = this };
         }
 
         public PollTaskDefinition()
