@@ -85,9 +85,7 @@ namespace GartaRa.SnmpService.Manager
                 var binding = CreateBinding();
                 var endpointAddress = GetEndpointAddress();
 
-                var client = new AgentConfigServiceClient(binding, endpointAddress);
-
-                return client;
+                return new AgentConfigServiceClient(binding, endpointAddress);
             }
             catch (Exception e)
             {
@@ -155,8 +153,7 @@ namespace GartaRa.SnmpService.Manager
             try
             {
                 client = GetConnection();
-                var wcfClient = (IAgentConfigService)client;
-                var result = action(wcfClient);
+                var result = action(client);
                 client.Close();
                 return result;
             }
