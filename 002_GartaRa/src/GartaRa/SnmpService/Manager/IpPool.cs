@@ -18,10 +18,10 @@ namespace GartaRa.SnmpService.Manager
         public IpPool(byte[] from, byte[] to)
         {
             _length = from.Length;
-            var a = new BigInteger(from, true, true);
-            var b = new BigInteger(to, true, true);
-            _from = BigInteger.Min(a, b);
-            _to = BigInteger.Max(a, b);
+            var fromValue = new BigInteger(from, true, true);
+            var toValue = new BigInteger(to, true, true);
+            _from = BigInteger.Min(fromValue, toValue);
+            _to = BigInteger.Max(fromValue, toValue);
         }
 
         /// <summary>
