@@ -47,7 +47,7 @@ namespace GartaRa.SnmpService.Manager
         {
             // An entry that fails is logged and skipped, so one bad entry does not stop the rest.
             // The result keeps the input order.
-            var list = new List<IpPool>();
+            var pools = new List<IpPool>();
             foreach (var dns in dnsNames)
             {
                 try
@@ -57,7 +57,7 @@ namespace GartaRa.SnmpService.Manager
                     if (match.Success)
                     {
                         // The bounds are taken as written; their order is not checked here.
-                        list.Add(new IpPool(IPAddress.Parse(match.Groups[1].Value).GetAddressBytes(), IPAddress.Parse(match.Groups[2].Value).GetAddressBytes()));
+                        pools.Add(new IpPool(IPAddress.Parse(match.Groups[1].Value).GetAddressBytes(), IPAddress.Parse(match.Groups[2].Value).GetAddressBytes()));
                         continue;
                     }
 
@@ -68,12 +68,12 @@ namespace GartaRa.SnmpService.Manager
                         var ipAddressBytes = IPAddress.Parse(match.Groups[1].Value).GetAddressBytes();
                         // A trailing slash with no prefix still matches, with an empty group.
                         // int.Parse then throws, and the entry is logged and skipped.
-                        var number = int.Parse(match.Groups[3].Value);
+                        var prefixLength = int.Parse(match.Groups[3].Value);
                         // /32 needs its own branch: C# masks a uint shift count to 5 bits, so >>
                         // 32 acts as >> 0 and would yield a zero mask.
-                        if (number == 32)
+                        if (prefixLength == 32)
                         {
-                            list.Add(new IpPool(ipAddressBytes, ipAddressBytes));
+                            pools.Add(new IpPool(ipAddressBytes, ipAddressBytes));
                             continue;
                         }
 
@@ -81,7 +81,7 @@ namespace GartaRa.SnmpService.Manager
                         // little-endian hosts GetBytes returns 00 FF FF FF, which is reversed to
                         // FF FF FF 00 to match the network-order address bytes. /0 gives an
                         // all-zero mask.
-                        var byteBitMask = BitConverter.GetBytes(~(uint.MaxValue >> number)).Reverse().ToArray();
+                        var byteBitMask = BitConverter.GetBytes(~(uint.MaxValue >> prefixLength)).Reverse().ToArray();
                         var byteRangeStart = new byte[ipAddressBytes.Length];
                         var byteRangeEnd = new byte[ipAddressBytes.Length];
                         for (var index = 0; index < ipAddressBytes.Length; ++index)
@@ -90,7 +90,7 @@ namespace GartaRa.SnmpService.Manager
                             byteRangeEnd[index] = (byte)(ipAddressBytes[index] | (byte)~((uint)byteBitMask[index]));
                         }
 
-                        list.Add(new IpPool(byteRangeStart, byteRangeEnd));
+                        pools.Add(new IpPool(byteRangeStart, byteRangeEnd));
                         continue;
                     }
 
@@ -100,7 +100,7 @@ namespace GartaRa.SnmpService.Manager
                     var addresses = GetHostAddressesTimed(dns, TimeSpan.FromSeconds(10)).Where(a => a.AddressFamily == AddressFamily.InterNetwork).ToArray();
                     if (addresses.Any())
                     {
-                        list.Add(new IpPool(addresses.First().GetAddressBytes(), addresses.First().GetAddressBytes()));
+                        pools.Add(new IpPool(addresses.First().GetAddressBytes(), addresses.First().GetAddressBytes()));
                     }
                 }
                 catch (Exception e)
@@ -109,7 +109,7 @@ namespace GartaRa.SnmpService.Manager
                 }
             }
 
-            return list;
+            return pools;
         }
         
         /// <summary>
