@@ -36,11 +36,11 @@ namespace GartaRa.SnmpService.Manager.Polling
 
             try
             {
-                var queryFactory = _snmpQueryFactory.Create(printerCredentials, 2500);
+                var query = _snmpQueryFactory.Create(printerCredentials, 2500);
                 var root = ColorantRoot.ToNumerical();
 
                 // Each message carries one variable, and only its first variable is used.
-                IList<ISnmpMessage> colorantList = queryFactory.QueryList(ColorantRoot);
+                IList<ISnmpMessage> colorantList = query.QueryList(ColorantRoot);
                 foreach (var message in colorantList)
                 {
                     Log.Debug($"Colorant oid {message.Pdu().Variables[0].Id} value {message.Pdu().Variables[0].Data}");
@@ -78,12 +78,12 @@ namespace GartaRa.SnmpService.Manager.Polling
             {
                 try
                 {
-                    ObjectIdentifier o = v.Id;
-                    if (o.IsChildOf(ColorantMarkerIndex))
+                    ObjectIdentifier oid = v.Id;
+                    if (oid.IsChildOf(ColorantMarkerIndex))
                     {
                         colorant.MarkerIndex = ((Integer32)v.Data).ToInt32();
                     }
-                    else if (o.IsChildOf(ColorantValue))
+                    else if (oid.IsChildOf(ColorantValue))
                     {
                         // The value text is decoded as ASCII.
                         colorant.Value = ((OctetString)v.Data).ToString(System.Text.Encoding.ASCII);

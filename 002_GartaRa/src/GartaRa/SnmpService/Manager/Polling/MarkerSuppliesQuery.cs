@@ -52,36 +52,36 @@ namespace GartaRa.SnmpService.Manager.Polling
                 // the rest of the row is still read.
                 try
                 {
-                    var objectIndex = v.Id;
-                    if (objectIndex.IsChildOf(SupplyMarkerIndex))
+                    var oid = v.Id;
+                    if (oid.IsChildOf(SupplyMarkerIndex))
                     {
                         result.MarkerIndex = ((Integer32)v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(SupplyColorantIndex))
+                    else if (oid.IsChildOf(SupplyColorantIndex))
                     {
                         result.ColorantIndex = ((Integer32)v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(SupplyClassIndex))
+                    else if (oid.IsChildOf(SupplyClassIndex))
                     {
                         result.Class = ((Integer32)v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(SupplyType))
+                    else if (oid.IsChildOf(SupplyType))
                     {
                         result.Type = ((Integer32)v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(SupplyDescription))
+                    else if (oid.IsChildOf(SupplyDescription))
                     {
                         result.Description = ((OctetString)v.Data).ToString(System.Text.Encoding.ASCII);
                     }
-                    else if (objectIndex.IsChildOf(SupplyUnits))
+                    else if (oid.IsChildOf(SupplyUnits))
                     {
                         result.Units = ((Integer32)v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(SupplyMaxCapacity))
+                    else if (oid.IsChildOf(SupplyMaxCapacity))
                     {
                         result.MaxCapacity = ((Integer32)v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(SupplyLevel))
+                    else if (oid.IsChildOf(SupplyLevel))
                     {
                         result.Level = ((Integer32)v.Data).ToInt32();
                     }

@@ -46,40 +46,40 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
             {
                 try
                 {
-                    var objectIndex = v.Id;
+                    var oid = v.Id;
                     // This is set for every variable. All of them share a row, so the last
                     // component (the alert index) is the same each time. For example,
                     // ...43.18.1.1.8.1.5 gives 5.
-                    result.AlertIndex = (int) objectIndex.ToNumerical().Last();
-                    if (objectIndex.IsChildOf(AlertSeverityLevel))
+                    result.AlertIndex = (int) oid.ToNumerical().Last();
+                    if (oid.IsChildOf(AlertSeverityLevel))
                     {
                         result.SeverityLevel = ((Integer32) v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(AlertTrainingLevel))
+                    else if (oid.IsChildOf(AlertTrainingLevel))
                     {
                         result.TrainingLevel = ((Integer32) v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(AlertGroup))
+                    else if (oid.IsChildOf(AlertGroup))
                     {
                         result.AlertGroup = ((Integer32) v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(AlertGroupIndex))
+                    else if (oid.IsChildOf(AlertGroupIndex))
                     {
                         result.AlertGroupIndex = ((Integer32) v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(AlertLocation))
+                    else if (oid.IsChildOf(AlertLocation))
                     {
                         result.AlertLocation = ((Integer32) v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(AlertCode))
+                    else if (oid.IsChildOf(AlertCode))
                     {
                         result.AlertCode = ((Integer32) v.Data).ToInt32();
                     }
-                    else if (objectIndex.IsChildOf(AlertDescription))
+                    else if (oid.IsChildOf(AlertDescription))
                     {
                         result.Description = ((OctetString) v.Data).ToString(System.Text.Encoding.ASCII);
                     }
-                    else if (objectIndex.IsChildOf(AlertTime))
+                    else if (oid.IsChildOf(AlertTime))
                     {
                         // AlertTime may arrive as either Integer32 or TimeTicks. Any other type
                         // also fails in the fallback, lands in the outer catch, and leaves
