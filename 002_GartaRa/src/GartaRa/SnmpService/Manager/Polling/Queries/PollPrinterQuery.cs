@@ -275,10 +275,10 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
                 var query = _snmpQueryFactory.Create(printerCredentials, 2500);
 
                 var root = CoverRoot.ToNumerical();
-                var coverTrays = query.QueryList(CoverRoot);
-                var coverByTray = coverTrays.GroupBy(m => m.Pdu().Variables[0].Id.ToNumerical().Skip(root.Length + 3).First());
+                var coverMessages = query.QueryList(CoverRoot);
+                var coversByIndex = coverMessages.GroupBy(m => m.Pdu().Variables[0].Id.ToNumerical().Skip(root.Length + 3).First());
 
-                covers.AddRange(coverByTray.Select(ReadCover));
+                covers.AddRange(coversByIndex.Select(ReadCover));
             }
             catch (Exception e)
             {
