@@ -27,30 +27,30 @@ public class MeterFromModifyValue : IPollQuery
         {
             throw new ArgumentException();
         }
-        var c = task.GetConfig<ModifyValueConfig>();
+        var config = task.GetConfig<ModifyValueConfig>();
 
         // An untitled task falls back to the meter's enum name, so event entries always have a
         // name.
-        Name = task.Title ?? c.Meter.ToString();
+        Name = task.Title ?? config.Meter.ToString();
         Type = $"{task.Type}";
-        ModifyArgumentValue = c.ModifyArgumentValue;
-        Setter = SetterForField(c.Meter);
+        ModifyArgumentValue = config.ModifyArgumentValue;
+        Setter = SetterForField(config.Meter);
     }
 
     protected long? ReadDivideBy(string argument, long? value)
     {
-        // The argument is parsed on every call. If it does not parse, num stays 0, so a non-null
+        // The argument is parsed on every call. If it does not parse, divisor stays 0, so a non-null
         // value makes DivRem throw DivideByZeroException; Update logs that, records an error event
         // and rethrows it.
         var result = value as long?;
-        long.TryParse(argument, out var num);
+        long.TryParse(argument, out var divisor);
 
         if (value != null)
         {
             // Integer division truncates toward zero and the remainder is dropped. For example,
             // 1234 with argument "10" gives 123, and -7 with "2" gives -3. A null value is
             // returned as null and never divides.
-            result = Math.DivRem((long)value, num, out _);
+            result = Math.DivRem((long)value, divisor, out _);
         }
 
         return result;
