@@ -84,25 +84,25 @@ public class MeterFromOidQuery : IPollQuery {
     /// </summary>
     protected MeterReading<TNumeric> ReadNumberMeterReading<TNumeric>(ISnmpMessage message, bool inTotals = false) where TNumeric : struct {
         var first = message.Pdu().Variables.First();
-        var obj = first.Id;
+        var id = first.Id;
         switch (first.Data.TypeCode) {
             case SnmpType.Counter32:
                 // The object round-trip unboxes rather than converts, so each branch succeeds only
                 // when TNumeric is exactly the type boxed there: uint for Counter32 and Gauge32,
                 // long for Counter64, int for Integer32 and strings. Any other pairing throws
                 // InvalidCastException.
-                return new MeterReading<TNumeric>(obj, (TNumeric)(object)((Counter32)first.Data).ToUInt32());
+                return new MeterReading<TNumeric>(id, (TNumeric)(object)((Counter32)first.Data).ToUInt32());
             case SnmpType.Gauge32:
-                return new MeterReading<TNumeric>(obj, (TNumeric)(object)((Gauge32)first.Data).ToUInt32());
+                return new MeterReading<TNumeric>(id, (TNumeric)(object)((Gauge32)first.Data).ToUInt32());
             case SnmpType.Counter64:
-                return new MeterReading<TNumeric>(obj, (TNumeric)(object)(long)((Counter64)first.Data).ToUInt64());
+                return new MeterReading<TNumeric>(id, (TNumeric)(object)(long)((Counter64)first.Data).ToUInt64());
             case SnmpType.Integer32:
-                return new MeterReading<TNumeric>(obj, (TNumeric)(object)((Integer32)first.Data).ToInt32());
+                return new MeterReading<TNumeric>(id, (TNumeric)(object)((Integer32)first.Data).ToInt32());
             case SnmpType.OctetString:
                 string value = ((OctetString)first.Data).ToString(Encoding.ASCII);
                 int intValue;
                 if (int.TryParse(value, out intValue)) {
-                    return new MeterReading<TNumeric>(obj, (TNumeric)(object)intValue);
+                    return new MeterReading<TNumeric>(id, (TNumeric)(object)intValue);
                 } else {
                     throw new ArgumentException($"Expected number for {this}, found string '{value}'");
                 }
