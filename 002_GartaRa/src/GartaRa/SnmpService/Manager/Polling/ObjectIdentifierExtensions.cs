@@ -42,10 +42,10 @@ namespace GartaRa.SnmpService.Manager.Polling
         public static string ToParsableString(this ObjectIdentifier value)
         {
             // A leading dot is dropped, so ".1.3.6" becomes "1.3.6".
-            var s = value.ToString();
-            if (s.StartsWith('.'))
-                return s.Substring(1);
-            return s;
+            var text = value.ToString();
+            if (text.StartsWith('.'))
+                return text.Substring(1);
+            return text;
         }
 
         public static string? ToParsableStringOrNullIfEmpty(this ObjectIdentifier value)
