@@ -21,8 +21,7 @@ namespace GartaRa.SnmpService.Manager.Polling
             // child needs to be longer than parent, if not its not child by definition
             if (oidParts.Length <= rootParts.Length)
                 return false;
-            var matches = oidParts.Take(rootParts.Length).SequenceEqual(rootParts);
-            return matches;
+            return oidParts.Take(rootParts.Length).SequenceEqual(rootParts);
         }
 
         /// <summary>
@@ -35,8 +34,7 @@ namespace GartaRa.SnmpService.Manager.Polling
             var rootParts = parent.ToNumerical();
             if (oidParts.Length < rootParts.Length)
                 return false;
-            var matches = oidParts.Take(rootParts.Length).SequenceEqual(rootParts);
-            return matches;
+            return oidParts.Take(rootParts.Length).SequenceEqual(rootParts);
         }
 
         public static string ToParsableString(this ObjectIdentifier value)
