@@ -72,8 +72,7 @@ public class MeterFromOidQuery : IPollQuery {
         var first = message.Pdu().Variables.First();
         if (first.Data.TypeCode == SnmpType.OctetString) {
             // ASCII decoding turns every byte above 0x7F into '?'.
-            string result = ((OctetString)first.Data).ToString(Encoding.ASCII);
-            return result;
+            return ((OctetString)first.Data).ToString(Encoding.ASCII);
         } else {
             throw new ArgumentException($"Expected string for {this}, found value of type {first.Data.TypeCode}");
         }
