@@ -42,7 +42,7 @@ public class MeterFromModifyValue : IPollQuery
         // The argument is parsed on every call. If it does not parse, divisor stays 0, so a non-null
         // value makes DivRem throw DivideByZeroException; Update logs that, records an error event
         // and rethrows it.
-        var result = value as long?;
+        var result = value;
         long.TryParse(argument, out var divisor);
 
         if (value != null)
