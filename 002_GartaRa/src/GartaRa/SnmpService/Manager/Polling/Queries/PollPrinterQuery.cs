@@ -679,17 +679,17 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
             // untouched.
             if (printer.IsColor.HasValue && !printer.IsColor.Value)
             {
-                printer.TonerLevelCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerLevelMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerLevelYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
+                printer.TonerLevelCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerLevelMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerLevelYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
 
-                printer.TonerMaxCapacityCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerMaxCapacityMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerMaxCapacityYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
+                printer.TonerMaxCapacityCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerMaxCapacityMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerMaxCapacityYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
 
-                printer.TonerRemainingPagesCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerRemainingPagesMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerRemainingPagesYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
+                printer.TonerRemainingPagesCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerRemainingPagesMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerRemainingPagesYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
 
                 // Nulling the colour counters makes PrintingConstraints and CopyingConstraints
                 // take the branch that copies the total into black-and-white.
