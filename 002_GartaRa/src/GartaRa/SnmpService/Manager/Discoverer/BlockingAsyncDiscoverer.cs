@@ -53,7 +53,7 @@ namespace GartaRa.SnmpService.Manager.Discoverer
         /// </summary>
         protected volatile int Retry;
         protected BlockingDiscovererResult DiscoveryResult;
-        private Stopwatch _packageSendTime;
+        private Stopwatch _packetSendTime;
 
         protected BlockingAsyncDiscoverer(VersionCode version, string community, int port, TimeSpan packetDelay)
         {
@@ -116,9 +116,9 @@ namespace GartaRa.SnmpService.Manager.Discoverer
                 {
                     // Elapsed is never reset, so each sample is the total time since the stopwatch
                     // started in Discover, not the gap between two packets.
-                    _packageSendTime.Stop();
-                    Profiler.Profiler.Current.Discovery.PacketSendTime.AddSample(new TimeSpanSample(_packageSendTime.Elapsed));
-                    _packageSendTime.Start();
+                    _packetSendTime.Stop();
+                    Profiler.Profiler.Current.Discovery.PacketSendTime.AddSample(new TimeSpanSample(_packetSendTime.Elapsed));
+                    _packetSendTime.Start();
 
                     Log.Debug($"Sending request {ep}...");
                     // req becomes the AsyncState of the next callback, which logs its address and
@@ -267,8 +267,8 @@ namespace GartaRa.SnmpService.Manager.Discoverer
                             IPEndPoint ep = new IPEndPoint(Addresses.Current, Port);
 
                             SnmpDiscoveryRequest request = new SnmpDiscoveryRequest(ep, Version, Community);
-                            _packageSendTime = new Stopwatch();
-                            _packageSendTime.Start();
+                            _packetSendTime = new Stopwatch();
+                            _packetSendTime.Start();
                             Socket.BeginSend(request.Bytes, request.Bytes.Length, ep, SendCallback, request);
                             chainStarted = true;
                             DiscoveryResult.BytesSent += request.Bytes.Length;
