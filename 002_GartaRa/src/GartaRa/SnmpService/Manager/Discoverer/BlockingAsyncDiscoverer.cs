@@ -181,7 +181,7 @@ namespace GartaRa.SnmpService.Manager.Discoverer
             catch (SocketException se)
             {
                 // On some systems (wi*ows) there is always a response (even for multiple ips) even if the host does not respond on SNMP e.g 10.0.0.255 (broadast ip address)
-                if (se.ErrorCode != 10054)
+                if (se.ErrorCode != (int)SocketError.ConnectionReset)
                     Log.Debug($"Error ReceiveCallback {sender} {se.Message}");
             }
             catch (ObjectDisposedException e)
