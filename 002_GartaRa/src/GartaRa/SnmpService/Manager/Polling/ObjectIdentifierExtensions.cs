@@ -21,8 +21,7 @@ namespace GartaRa.SnmpService.Manager.Polling
             // child needs to be longer than parent, if not its not child by definition
             if (oidParts.Length <= rootParts.Length)
                 return false;
-            var matches = oidParts.Take(rootParts.Length).SequenceEqual(rootParts);
-            return matches;
+            return oidParts.Take(rootParts.Length).SequenceEqual(rootParts);
         }
 
         /// <summary>
@@ -35,17 +34,16 @@ namespace GartaRa.SnmpService.Manager.Polling
             var rootParts = parent.ToNumerical();
             if (oidParts.Length < rootParts.Length)
                 return false;
-            var matches = oidParts.Take(rootParts.Length).SequenceEqual(rootParts);
-            return matches;
+            return oidParts.Take(rootParts.Length).SequenceEqual(rootParts);
         }
 
         public static string ToParsableString(this ObjectIdentifier value)
         {
             // A leading dot is dropped, so ".1.3.6" becomes "1.3.6".
-            var s = value.ToString();
-            if (s.StartsWith('.'))
-                return s.Substring(1);
-            return s;
+            var text = value.ToString();
+            if (text.StartsWith('.'))
+                return text.Substring(1);
+            return text;
         }
 
         public static string? ToParsableStringOrNullIfEmpty(this ObjectIdentifier value)

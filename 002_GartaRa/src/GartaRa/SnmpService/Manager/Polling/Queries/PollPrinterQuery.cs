@@ -275,10 +275,10 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
                 var query = _snmpQueryFactory.Create(printerCredentials, 2500);
 
                 var root = CoverRoot.ToNumerical();
-                var coverTrays = query.QueryList(CoverRoot);
-                var coverByTray = coverTrays.GroupBy(m => m.Pdu().Variables[0].Id.ToNumerical().Skip(root.Length + 3).First());
+                var coverMessages = query.QueryList(CoverRoot);
+                var coversByIndex = coverMessages.GroupBy(m => m.Pdu().Variables[0].Id.ToNumerical().Skip(root.Length + 3).First());
 
-                covers.AddRange(coverByTray.Select(ReadCover));
+                covers.AddRange(coversByIndex.Select(ReadCover));
             }
             catch (Exception e)
             {
@@ -679,17 +679,17 @@ namespace GartaRa.SnmpService.Manager.Polling.Queries
             // untouched.
             if (printer.IsColor.HasValue && !printer.IsColor.Value)
             {
-                printer.TonerLevelCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerLevelMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerLevelYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
+                printer.TonerLevelCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerLevelMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerLevelYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
 
-                printer.TonerMaxCapacityCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerMaxCapacityMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerMaxCapacityYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
+                printer.TonerMaxCapacityCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerMaxCapacityMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerMaxCapacityYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
 
-                printer.TonerRemainingPagesCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerRemainingPagesMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
-                printer.TonerRemainingPagesYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), (int?) null);
+                printer.TonerRemainingPagesCyan = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerRemainingPagesMagenta = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
+                printer.TonerRemainingPagesYellow = new MeterReading<int>(new ObjectIdentifier(new uint[2]), null);
 
                 // Nulling the colour counters makes PrintingConstraints and CopyingConstraints
                 // take the branch that copies the total into black-and-white.
