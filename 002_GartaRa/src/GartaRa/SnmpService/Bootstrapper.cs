@@ -69,10 +69,10 @@ namespace GartaRa.SnmpService
             // the same way.
             var periodicScheduleTimeCalculator = new PeriodicScheduleTimeCalculator();
 
-            var discoveryFactory = new DiscoverySchedulerFactory(l => new DiscoveryConfiguration(l, !isStandalone, periodicScheduleTimeCalculator), new DefaultDiscoveryFactory(database), discoveriesStorage, profiler, agentStatus, modelsRegistry, environmentSettings);
+            var discoveryFactory = new DiscoverySchedulerFactory(location => new DiscoveryConfiguration(location, !isStandalone, periodicScheduleTimeCalculator), new DefaultDiscoveryFactory(database), discoveriesStorage, profiler, agentStatus, modelsRegistry, environmentSettings);
             // Caching is the outermost wrapper, so only cache misses reach the profiling wrapper
             // and the config service. Cache hits add no profiler samples.
-            var pollingScannerFactory = new PollingScannerFactory(l => new PollingConfiguration(l, BuildAgentConfigService(environmentSettings), !isStandalone, periodicScheduleTimeCalculator), pollingStorage, discoveriesStorage, new DefaultPollFactory(database), profiler, () => new CachingPollTableSource(new ProfilingPollTableSource(profiler, new WcfPollTableSource(BuildAgentConfigService(environmentSettings))), pollTableCacheDuration), agentStatus, modelsRegistry, AgentVersion, environmentSettings, mibwalkResultsRepository);
+            var pollingScannerFactory = new PollingScannerFactory(location => new PollingConfiguration(location, BuildAgentConfigService(environmentSettings), !isStandalone, periodicScheduleTimeCalculator), pollingStorage, discoveriesStorage, new DefaultPollFactory(database), profiler, () => new CachingPollTableSource(new ProfilingPollTableSource(profiler, new WcfPollTableSource(BuildAgentConfigService(environmentSettings))), pollTableCacheDuration), agentStatus, modelsRegistry, AgentVersion, environmentSettings, mibwalkResultsRepository);
             var reportsSenderFactory = new ReportsSenderFactory(environmentSettings, () => new CompositeAgentConfigServiceClient(environmentSettings.Settings.Connection), new ReportManager(new ViewerReportBuilder(pollingStorage, profiler, environmentSettings, isStandalone, mibwalkResultsRepository), profiler), pollingStorage, profiler, agentStatus);
 
             // These handlers are combined into one composite for the config manager. The discovery
