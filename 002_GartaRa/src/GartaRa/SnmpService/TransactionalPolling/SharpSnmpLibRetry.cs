@@ -12,26 +12,26 @@ namespace GartaRa.SnmpService.TransactionalPolling
         /// at most four calls. Only timeouts are retried; any other exception leaves at once. After
         /// the last timeout the original exception is rethrown.
         /// </summary>
-        public static T SharpSnmpLibTimoutRetry<T>(Func<T> a, int maxRetries = 10)
+        public static T SharpSnmpLibTimeoutRetry<T>(Func<T> request, int maxRetries = 10)
         {
-            var i = 0;
-            while (i < maxRetries)
+            var attempts = 0;
+            while (attempts < maxRetries)
             {
                 try
                 {
-                    return a();
+                    return request();
                 }
                 catch (Lextm.SharpSnmpLib.Messaging.TimeoutException)
                 {
-                    i++;
-                    if (i >= maxRetries)
+                    attempts++;
+                    if (attempts >= maxRetries)
                     {
                         throw;
                     }
                 }
             }
 
-            // Reached only when maxRetries is zero or less, because then a is never called.
+            // Reached only when maxRetries is zero or less, because then request is never called.
             throw new Exception();
         }
 
@@ -41,7 +41,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
         public static ISnmpMessage GetResponseWithRetry(this GetRequestMessage message, int timeout, IPEndPoint receiver, Socket udpSocket, int retries = 4)
         {
             // All overloads default to four attempts, each waiting up to timeout milliseconds.
-            return SharpSnmpLibTimoutRetry(() => message.GetResponse(timeout, receiver, udpSocket), retries);
+            return SharpSnmpLibTimeoutRetry(() => message.GetResponse(timeout, receiver, udpSocket), retries);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
         /// </summary>
         public static ISnmpMessage GetResponseWithRetry(this GetRequestMessage message, int timeout, IPEndPoint receiver, int retries = 4)
         {
-            return SharpSnmpLibTimoutRetry(() => message.GetResponse(timeout, receiver), retries);
+            return SharpSnmpLibTimeoutRetry(() => message.GetResponse(timeout, receiver), retries);
         }
         
         /// <summary>
@@ -57,7 +57,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
         /// </summary>
         public static ISnmpMessage GetResponseWithRetry(this GetNextRequestMessage message, int timeout, IPEndPoint receiver, Socket udpSocket, int retries = 4)
         {
-            return SharpSnmpLibTimoutRetry(() => message.GetResponse(timeout, receiver, udpSocket), retries);
+            return SharpSnmpLibTimeoutRetry(() => message.GetResponse(timeout, receiver, udpSocket), retries);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
         /// </summary>
         public static ISnmpMessage GetResponseWithRetry(this GetNextRequestMessage message, int timeout, IPEndPoint receiver, int retries = 4)
         {
-            return SharpSnmpLibTimoutRetry(() => message.GetResponse(timeout, receiver), retries);
+            return SharpSnmpLibTimeoutRetry(() => message.GetResponse(timeout, receiver), retries);
         }
     }
 }
