@@ -217,9 +217,9 @@ namespace GartaRa.SnmpService.TransactionalPolling
 
             // Sends one Get per column from 1 to limit. Missing columns are skipped, and a limit
             // of 0 sends nothing.
-            for (uint columnNummber = 1; columnNummber <= limit; columnNummber++)
+            for (uint columnNumber = 1; columnNumber <= limit; columnNumber++)
             {
-                var instanceOid = oid.Append(columnNummber);
+                var instanceOid = oid.Append(columnNumber);
                 Get(instanceOid).MatchWith(subtree.Add);
             }
 
