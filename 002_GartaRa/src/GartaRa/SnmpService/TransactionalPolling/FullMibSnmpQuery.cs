@@ -53,9 +53,9 @@ namespace GartaRa.SnmpService.TransactionalPolling
     /// </summary>
     public class FakeSnmpMessage : ISnmpMessage
     {
-        public FakeSnmpMessage(Variable v)
+        public FakeSnmpMessage(Variable variable)
         {
-            Pdu = new FakePdu(v);
+            Pdu = new FakePdu(variable);
             Scope = new Scope(Pdu);
         }
 
