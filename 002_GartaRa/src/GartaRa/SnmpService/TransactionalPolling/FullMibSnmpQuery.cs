@@ -164,9 +164,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
                 {
                     var currentTimeout = windows[retries] * timeoutPerStep;
 
-                    var hasNext = HasNext(version, endpoint, community, seed, (int)currentTimeout, credentials, out next);
-
-                    return hasNext;
+                    return HasNext(version, endpoint, community, seed, (int)currentTimeout, credentials, out next);
                 }
                 catch (Lextm.SharpSnmpLib.Messaging.TimeoutException)
                 {
