@@ -51,7 +51,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
                 // path.
                 var captureMibDeviceIps = pollingConfiguration.LocationConfig.CaptureMibDeviceIps ?? "";
 
-                if (captureMibDeviceIps.Split(CaptureListSeparators).Any(i => i == printer.IpAddress.ToString() || i.StartsWith(printer.IpAddress + "@")))
+                if (captureMibDeviceIps.Split(CaptureListSeparators).Any(entry => entry == printer.IpAddress.ToString() || entry.StartsWith(printer.IpAddress + "@")))
                 {
                     // An entry may name a walk root for its device; see ParsePollRoot.
                     var root = ParsePollRoot(captureMibDeviceIps, printer.IpAddress.ToString());
@@ -95,14 +95,14 @@ namespace GartaRa.SnmpService.TransactionalPolling
         private static string ParsePollRoot(string ipConfig, string ipAddress)
         {
             var ipAddresses = ipConfig.Split(CaptureListSeparators);
-            foreach (var i in ipAddresses)
+            foreach (var entry in ipAddresses)
             {
-                if (i.Contains(ipAddress))
+                if (entry.Contains(ipAddress))
                 {
-                    var m = Regex.Match(i, $"{ipAddress}@(.*)$");
-                    if (m.Success)
+                    var match = Regex.Match(entry, $"{ipAddress}@(.*)$");
+                    if (match.Success)
                     {
-                        return m.Groups[1].Value;
+                        return match.Groups[1].Value;
                     }
                 }
             }
@@ -275,14 +275,14 @@ namespace GartaRa.SnmpService.TransactionalPolling
         /// Only the first variable of each message is mapped. Base64Value keeps the raw bytes of an
         /// OctetString, which the text Value may not render faithfully.
         /// </summary>
-        private _valrevel.SnmpReportDto.VariableDto ToMib(ISnmpMessage arg)
+        private _valrevel.SnmpReportDto.VariableDto ToMib(ISnmpMessage message)
         {
             return new _valrevel.SnmpReportDto.VariableDto
             {
-                Oid = arg.Variables()[0].Id.ToString(),
-                Type = (int)arg.Variables()[0].Data.TypeCode,
-                Value = arg.Variables()[0].Data.ToString(),
-                Base64Value = arg.Variables()[0].Data is OctetString octetString ? Convert.ToBase64String(octetString.GetRaw()) : null
+                Oid = message.Variables()[0].Id.ToString(),
+                Type = (int)message.Variables()[0].Data.TypeCode,
+                Value = message.Variables()[0].Data.ToString(),
+                Base64Value = message.Variables()[0].Data is OctetString octetString ? Convert.ToBase64String(octetString.GetRaw()) : null
             };
         }
     }
