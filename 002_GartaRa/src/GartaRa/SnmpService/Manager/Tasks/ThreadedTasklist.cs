@@ -95,11 +95,11 @@ namespace GartaRa.SnmpService.Manager.Tasks
             _managerThread.Start(tasks);
         }
         
-        public void RunTasks(object T)
+        public void RunTasks(object tasklist)
         {
             try
             {
-                _tasks = (Tasklist)T;
+                _tasks = (Tasklist)tasklist;
                 Log.Info("Started running tasklist");
                 _resetEvents = new ManualResetEvent[NumThreads];
                 // SetMaxThreads is process-wide and limits every thread-pool user, not just this
@@ -167,7 +167,7 @@ namespace GartaRa.SnmpService.Manager.Tasks
 
         private void WorkItemsMainLoop(object threadIdx)
         {
-            var i = (int)threadIdx;
+            var workerIndex = (int)threadIdx;
             object workItem;
             // The item is fetched before Terminating is checked, so an item taken while
             // terminating is dropped.
@@ -191,7 +191,7 @@ namespace GartaRa.SnmpService.Manager.Tasks
                         if(!task.Wait(120000, cts.Token))
                         {
                             cts.Cancel();
-                            Log.Error($"Polling thread [{i}] timed out");
+                            Log.Error($"Polling thread [{workerIndex}] timed out");
                         }
                     }
                     catch (Exception e)
@@ -205,7 +205,7 @@ namespace GartaRa.SnmpService.Manager.Tasks
                 }
             }
 
-            _resetEvents[i].Set();            
+            _resetEvents[workerIndex].Set();            
         }
 
         public void WaitUntilDone(CancellationToken token)
