@@ -37,9 +37,7 @@ namespace GartaRa.SnmpService.Remote
             {
                 Proxy = _proxy,
             };
-            var httpClient = new HttpClient(httpClientHandler);
-
-            return httpClient;
+            return new HttpClient(httpClientHandler);
         }
         
         public LocationDto GetLocationSettings(Guid locationId)
@@ -63,8 +61,7 @@ namespace GartaRa.SnmpService.Remote
                 httpResponseMessage.EnsureSuccessStatusCode();
                 
                 var newLocation = httpResponseMessage.Content.ReadAsJsonAsync<LocationPoco>().Result;
-                var legacyLocation = MapToLegacyLocation(newLocation);
-                return legacyLocation;
+                return MapToLegacyLocation(newLocation);
             }
         }
 
@@ -79,7 +76,7 @@ namespace GartaRa.SnmpService.Remote
             // settings go into the Pooling property. One address that IPAddress.Parse rejects
             // aborts the whole mapping with a FormatException. ScannedDnsNames is copied into a
             // new list, so later changes to the poco's list do not reach the result.
-            var legacyLocation = new LocationDto
+            return new LocationDto
             {
                 ThroughputUsage = poco.ThroughputUsage,
                 Communities = poco.Communities,
@@ -155,8 +152,6 @@ namespace GartaRa.SnmpService.Remote
                 UsmPrivPasswordSalt = poco.UsmPrivPasswordSalt,
                 SensitiveDataFilter = poco.SensitiveDataFilter,
             };
-
-            return legacyLocation;
         }
     }
 }
