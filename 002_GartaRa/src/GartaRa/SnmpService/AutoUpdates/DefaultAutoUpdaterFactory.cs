@@ -25,9 +25,7 @@ namespace GartaRa.SnmpService.AutoUpdates
             AutoUpdateUrls urls = new GartaRa.AutoUpdater.AutoUpdateUrls(autoUpdateUrl.ToString());
 
             var api = new HttpAutoUpdateApi(urls);
-            var autoUpdater = new GartaRa.AutoUpdater.AutoUpdater(api, locationId);
-
-            return autoUpdater;
+            return new GartaRa.AutoUpdater.AutoUpdater(api, locationId);
         }
     }
 }
