@@ -53,9 +53,9 @@ namespace GartaRa.SnmpService.TransactionalPolling
     /// </summary>
     public class FakeSnmpMessage : ISnmpMessage
     {
-        public FakeSnmpMessage(Variable v)
+        public FakeSnmpMessage(Variable variable)
         {
-            Pdu = new FakePdu(v);
+            Pdu = new FakePdu(variable);
             Scope = new Scope(Pdu);
         }
 
@@ -164,9 +164,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
                 {
                     var currentTimeout = windows[retries] * timeoutPerStep;
 
-                    var hasNext = HasNext(version, endpoint, community, seed, (int)currentTimeout, credentials, out next);
-
-                    return hasNext;
+                    return HasNext(version, endpoint, community, seed, (int)currentTimeout, credentials, out next);
                 }
                 catch (Lextm.SharpSnmpLib.Messaging.TimeoutException)
                 {
