@@ -88,13 +88,13 @@ namespace Lextm.SharpSnmpLib
                 throw new ArgumentNullException(nameof(text));
             }
 
-            var s = text.Trim();
-            if (s.StartsWith(".", StringComparison.Ordinal))
+            var trimmed = text.Trim();
+            if (trimmed.StartsWith(".", StringComparison.Ordinal))
             {
-                s = s.Substring(1);
+                trimmed = trimmed.Substring(1);
             }
 
-            var parts = s.Split('.');
+            var parts = trimmed.Split('.');
             var arcs = new uint[parts.Length];
             for (var i = 0; i < parts.Length; i++)
             {
@@ -138,8 +138,8 @@ namespace Lextm.SharpSnmpLib
                 return 1;
             }
 
-            var n = Math.Min(_arcs.Length, other._arcs.Length);
-            for (var i = 0; i < n; i++)
+            var commonLength = Math.Min(_arcs.Length, other._arcs.Length);
+            for (var i = 0; i < commonLength; i++)
             {
                 if (_arcs[i] != other._arcs[i])
                 {
@@ -386,9 +386,9 @@ namespace Lextm.SharpSnmpLib
             else
             {
                 var digits = new List<byte>();
-                for (var l = length; l > 0; l >>= 8)
+                for (var rest = length; rest > 0; rest >>= 8)
                 {
-                    digits.Insert(0, (byte)l);
+                    digits.Insert(0, (byte)rest);
                 }
 
                 digits.Insert(0, (byte)(0x80 | digits.Count));

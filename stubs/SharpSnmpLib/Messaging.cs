@@ -150,27 +150,27 @@ namespace Lextm.SharpSnmpLib.Messaging
     /// <summary>A message held as its parts and its encoding.</summary>
     public abstract class WireMessage : ISnmpMessage
     {
-        internal Wire W;
+        internal Wire Wire;
 
-        public byte[] ToBytes() => W.Bytes;
-        public Header Header => W.Header;
-        public SecurityParameters Parameters => W.Parameters;
-        public Scope Scope => W.Scope;
-        public VersionCode Version => W.Version;
-        public IPrivacyProvider Privacy => W.Privacy;
+        public byte[] ToBytes() => Wire.Bytes;
+        public Header Header => Wire.Header;
+        public SecurityParameters Parameters => Wire.Parameters;
+        public Scope Scope => Wire.Scope;
+        public VersionCode Version => Wire.Version;
+        public IPrivacyProvider Privacy => Wire.Privacy;
     }
 
     public sealed class GetRequestMessage : WireMessage
     {
         public GetRequestMessage(int requestId, VersionCode version, OctetString community, IList<Variable> variables)
         {
-            W = Codec.Community(SnmpType.GetRequestPdu, requestId, version, community, variables);
+            Wire = Codec.Community(SnmpType.GetRequestPdu, requestId, version, community, variables);
         }
 
         public GetRequestMessage(VersionCode version, int messageId, int requestId, OctetString userName, OctetString contextName,
             IList<Variable> variables, IPrivacyProvider privacy, int maxMessageSize, ISnmpMessage report)
         {
-            W = Codec.Usm(SnmpType.GetRequestPdu, version, messageId, requestId, userName, contextName, variables, 0, 0, privacy, maxMessageSize, report);
+            Wire = Codec.Usm(SnmpType.GetRequestPdu, version, messageId, requestId, userName, contextName, variables, 0, 0, privacy, maxMessageSize, report);
         }
 
         public override string ToString() => $"GetRequestMessage {Version} request-id {this.RequestId()}";
@@ -180,14 +180,14 @@ namespace Lextm.SharpSnmpLib.Messaging
     {
         public GetNextRequestMessage(int requestId, VersionCode version, OctetString community, IList<Variable> variables)
         {
-            W = Codec.Community(SnmpType.GetNextRequestPdu, requestId, version, community, variables);
+            Wire = Codec.Community(SnmpType.GetNextRequestPdu, requestId, version, community, variables);
         }
 
         /// <summary>Default context (empty context name).</summary>
         public GetNextRequestMessage(VersionCode version, int messageId, int requestId, OctetString userName,
             IList<Variable> variables, IPrivacyProvider privacy, int maxMessageSize, ISnmpMessage report)
         {
-            W = Codec.Usm(SnmpType.GetNextRequestPdu, version, messageId, requestId, userName, OctetString.Empty, variables, 0, 0, privacy, maxMessageSize, report);
+            Wire = Codec.Usm(SnmpType.GetNextRequestPdu, version, messageId, requestId, userName, OctetString.Empty, variables, 0, 0, privacy, maxMessageSize, report);
         }
 
         public override string ToString() => $"GetNextRequestMessage {Version} request-id {this.RequestId()}";
@@ -196,17 +196,17 @@ namespace Lextm.SharpSnmpLib.Messaging
     /// <summary>GetBulk requests of BulkWalk.</summary>
     internal sealed class GetBulkRequestMessage : WireMessage
     {
-        internal GetBulkRequestMessage(Wire w)
+        internal GetBulkRequestMessage(Wire wire)
         {
-            W = w;
+            Wire = wire;
         }
     }
 
     public sealed class ResponseMessage : WireMessage
     {
-        internal ResponseMessage(Wire w)
+        internal ResponseMessage(Wire wire)
         {
-            W = w;
+            Wire = wire;
         }
 
         public ErrorCode ErrorStatus => this.Pdu().ErrorStatus.ToErrorCode();
@@ -215,14 +215,14 @@ namespace Lextm.SharpSnmpLib.Messaging
 
     public sealed class ReportMessage : WireMessage
     {
-        internal ReportMessage(Wire w)
+        internal ReportMessage(Wire wire)
         {
-            W = w;
+            Wire = wire;
         }
 
         public ReportMessage(VersionCode version, Header header, SecurityParameters parameters, Scope scope, IPrivacyProvider privacy, byte[] length)
         {
-            W = new Wire { Version = version, Header = header, Parameters = parameters, Scope = scope, Privacy = privacy, Bytes = length };
+            Wire = new Wire { Version = version, Header = header, Parameters = parameters, Scope = scope, Privacy = privacy, Bytes = length };
         }
 
         public override string ToString() => $"ReportMessage {string.Join(", ", this.Pdu().Variables)}";
@@ -234,7 +234,7 @@ namespace Lextm.SharpSnmpLib.Messaging
     /// </summary>
     public sealed class Discovery
     {
-        private readonly Wire _w;
+        private readonly Wire _wire;
 
         public Discovery(int messageId, int requestId, int maxMessageSize) : this(messageId, requestId, maxMessageSize, SnmpType.GetRequestPdu)
         {
@@ -242,15 +242,15 @@ namespace Lextm.SharpSnmpLib.Messaging
 
         internal Discovery(int messageId, int requestId, int maxMessageSize, SnmpType type)
         {
-            _w = Codec.Usm(type, VersionCode.V3, messageId, requestId, OctetString.Empty, OctetString.Empty, new List<Variable>(), 0, 0,
+            _wire = Codec.Usm(type, VersionCode.V3, messageId, requestId, OctetString.Empty, OctetString.Empty, new List<Variable>(), 0, 0,
                 new DefaultPrivacyProvider(DefaultAuthenticationProvider.Instance), maxMessageSize, null);
         }
 
-        public byte[] ToBytes() => _w.Bytes;
+        public byte[] ToBytes() => _wire.Bytes;
 
         public ReportMessage GetResponse(int timeout, IPEndPoint receiver)
         {
-            var reply = Transport.Exchange(_w, timeout, receiver, null);
+            var reply = Transport.Exchange(_wire, timeout, receiver, null);
             return reply as ReportMessage ?? throw new SnmpException($"Discovery got no report but {reply.Pdu().TypeCode}.");
         }
     }
@@ -475,14 +475,14 @@ namespace Lextm.SharpSnmpLib.Messaging
             }
 
             var pdu = new Pdu(type, requestId, 0, 0, variables.ToList());
-            var w = new Wire
+            var wire = new Wire
             {
                 Version = version,
                 Parameters = new SecurityParameters(OctetString.Empty, 0, 0, community ?? OctetString.Empty, OctetString.Empty, OctetString.Empty),
                 Scope = new Scope(pdu),
             };
-            w.Bytes = Ber.Seq(0x30, Ber.Int((int)version), Ber.Octets(w.Parameters.UserName.Raw), EncodePdu(pdu));
-            return w;
+            wire.Bytes = Ber.Seq(0x30, Ber.Int((int)version), Ber.Octets(wire.Parameters.UserName.Raw), EncodePdu(pdu));
+            return wire;
         }
 
         /// <summary>
@@ -498,9 +498,9 @@ namespace Lextm.SharpSnmpLib.Messaging
                 throw new SnmpException($"A user-based message needs {VersionCode.V3}, not {version}.");
             }
 
-            var p = report?.Parameters;
-            var engineId = p?.EngineId ?? OctetString.Empty;
-            var time = p == null ? 0 : (int)Math.Min(int.MaxValue, p.Time + (Environment.TickCount64 - p.ReceivedAt) / 1000);
+            var reportParameters = report?.Parameters;
+            var engineId = reportParameters?.EngineId ?? OctetString.Empty;
+            var time = reportParameters == null ? 0 : (int)Math.Min(int.MaxValue, reportParameters.Time + (Environment.TickCount64 - reportParameters.ReceivedAt) / 1000);
             var contextEngineId = report?.Scope?.ContextEngineId;
             if (contextEngineId == null || contextEngineId == OctetString.Empty)
             {
@@ -519,7 +519,7 @@ namespace Lextm.SharpSnmpLib.Messaging
             var header = new Header(messageId, maxMessageSize, flags);
             var scopedPdu = Ber.Seq(0x30, Ber.Octets(scope.ContextEngineId.Raw), Ber.Octets(scope.ContextName.Raw), EncodePdu(pdu));
 
-            var boots = p?.Boots ?? 0;
+            var boots = reportParameters?.Boots ?? 0;
             byte[] Encode()
             {
                 var privParameters = new byte[0];
@@ -624,20 +624,20 @@ namespace Lextm.SharpSnmpLib.Messaging
                 var pos = 0;
                 var top = Ber.Read(data, ref pos, data.Length).Children();
                 var version = (VersionCode)top[0].ToLong();
-                var w = new Wire { Version = version, Bytes = data, Privacy = privacy };
+                var wire = new Wire { Version = version, Bytes = data, Privacy = privacy };
                 Ber.Node pduNode;
                 if (version != VersionCode.V3)
                 {
-                    w.Parameters = new SecurityParameters(OctetString.Empty, 0, 0, new OctetString(top[1].Content()), OctetString.Empty, OctetString.Empty);
+                    wire.Parameters = new SecurityParameters(OctetString.Empty, 0, 0, new OctetString(top[1].Content()), OctetString.Empty, OctetString.Empty);
                     pduNode = top[2];
-                    w.Scope = new Scope(DecodePdu(pduNode));
+                    wire.Scope = new Scope(DecodePdu(pduNode));
                 }
                 else
                 {
                     var header = top[1].Children();
                     var flagBytes = header[2].Content();
                     var flags = flagBytes.Length > 0 ? flagBytes[0] : (byte)0;
-                    w.Header = new Header((int)header[0].ToLong(), (int)header[1].ToLong(), flags);
+                    wire.Header = new Header((int)header[0].ToLong(), (int)header[1].ToLong(), flags);
 
                     var usmPos = top[2].Start;
                     var usm = Ber.Read(data, ref usmPos, top[2].Start + top[2].Length).Children();
@@ -646,7 +646,7 @@ namespace Lextm.SharpSnmpLib.Messaging
                     var time = (int)usm[2].ToLong();
                     var authNode = usm[4];
                     var privParameters = usm[5].Content();
-                    w.Parameters = new SecurityParameters(engineId, boots, time, new OctetString(usm[3].Content()), new OctetString(authNode.Content()), new OctetString(privParameters));
+                    wire.Parameters = new SecurityParameters(engineId, boots, time, new OctetString(usm[3].Content()), new OctetString(authNode.Content()), new OctetString(privParameters));
 
                     var auth = AuthKeys(privacy);
                     if ((flags & AuthFlag) != 0)
@@ -687,17 +687,17 @@ namespace Lextm.SharpSnmpLib.Messaging
 
                     var parts = scoped.Children();
                     pduNode = parts[2];
-                    w.Scope = new Scope(new OctetString(parts[0].Content()), new OctetString(parts[1].Content()), DecodePdu(pduNode));
+                    wire.Scope = new Scope(new OctetString(parts[0].Content()), new OctetString(parts[1].Content()), DecodePdu(pduNode));
                 }
 
-                switch (w.Scope.Pdu.TypeCode)
+                switch (wire.Scope.Pdu.TypeCode)
                 {
                     case SnmpType.ResponsePdu:
-                        return new ResponseMessage(w);
+                        return new ResponseMessage(wire);
                     case SnmpType.ReportPdu:
-                        return new ReportMessage(w);
+                        return new ReportMessage(wire);
                     default:
-                        throw new SnmpException($"Unexpected PDU {w.Scope.Pdu.TypeCode}.");
+                        throw new SnmpException($"Unexpected PDU {wire.Scope.Pdu.TypeCode}.");
                 }
             }
             catch (SnmpException)

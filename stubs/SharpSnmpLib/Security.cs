@@ -100,8 +100,8 @@ namespace Lextm.SharpSnmpLib.Security
             for (var offset = 0; offset < data.Length; offset += 16)
             {
                 var stream = aes.EncryptEcb(feedback, PaddingMode.None);
-                var n = Math.Min(16, data.Length - offset);
-                for (var i = 0; i < n; i++)
+                var blockLength = Math.Min(16, data.Length - offset);
+                for (var i = 0; i < blockLength; i++)
                 {
                     result[offset + i] = (byte)(data[offset + i] ^ stream[i]);
                 }
