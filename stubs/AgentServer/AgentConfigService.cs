@@ -122,9 +122,9 @@ namespace AgentServer
         private static string Text(XElement element)
         {
             var output = new StringBuilder();
-            using (var w = XmlWriter.Create(output, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true, CheckCharacters = false }))
+            using (var writer = XmlWriter.Create(output, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true, CheckCharacters = false }))
             {
-                element.WriteTo(w);
+                element.WriteTo(writer);
             }
             return output.ToString();
         }
@@ -167,13 +167,13 @@ namespace AgentServer
         private static string Envelope(Action<XmlWriter> body)
         {
             var output = new StringBuilder();
-            using (var w = XmlWriter.Create(output, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            using (var writer = XmlWriter.Create(output, new XmlWriterSettings { OmitXmlDeclaration = true }))
             {
-                w.WriteStartElement("s", "Envelope", SoapNs);
-                w.WriteStartElement("s", "Body", SoapNs);
-                body(w);
-                w.WriteEndElement();
-                w.WriteEndElement();
+                writer.WriteStartElement("s", "Envelope", SoapNs);
+                writer.WriteStartElement("s", "Body", SoapNs);
+                body(writer);
+                writer.WriteEndElement();
+                writer.WriteEndElement();
             }
             return output.ToString();
         }

@@ -62,32 +62,32 @@ namespace AgentServer
         /// </summary>
         public LocationDto FindLocationDto(Guid id)
         {
-            var l = FindLocation(id);
-            if (l == null)
+            var location = FindLocation(id);
+            if (location == null)
                 return null;
             var dto = new LocationDto(new Location
             {
-                Name = l.Name,
-                Identifier = l.Identifier,
-                Company = new Company { Name = l.Company?.Name, Code = l.Company?.Code },
-                Pooling = l.Polling?.ToPollingSettings(),
-                Reporting = l.Reporting?.ToReportingSettings(),
-                Discovery = l.Discovery == null ? new DiscoverySettings { ScannedIps = new List<IpRange>(), ScannedDnsNames = new List<string>() } : l.Discovery.ToDiscoverySettings(),
-                ThroughputUsage = l.ThroughputUsage,
-                Communities = l.Communities,
-                EnableTransactionalPolling = l.EnableTransactionalPolling,
-                UseTransactionalPollingResults = l.UseTransactionalPollingResults,
-                CaptureMibDeviceIps = l.CaptureMibDeviceIps,
-                EnableSnmp3 = l.EnableSnmp3,
-                UsmUsername = l.UsmUsername,
-                UsmPasswordHash = l.UsmPasswordHash,
-                UsmPasswordSalt = l.UsmPasswordSalt,
-                UsmAuthPasswordHash = l.UsmAuthPasswordHash,
-                UsmAuthPasswordSalt = l.UsmAuthPasswordSalt,
-                UsmPrivPasswordHash = l.UsmPrivPasswordHash,
-                UsmPrivPasswordSalt = l.UsmPrivPasswordSalt,
-                ContextName = l.ContextName,
-                SensitiveDataFilter = l.SensitiveDataFilter,
+                Name = location.Name,
+                Identifier = location.Identifier,
+                Company = new Company { Name = location.Company?.Name, Code = location.Company?.Code },
+                Pooling = location.Polling?.ToPollingSettings(),
+                Reporting = location.Reporting?.ToReportingSettings(),
+                Discovery = location.Discovery == null ? new DiscoverySettings { ScannedIps = new List<IpRange>(), ScannedDnsNames = new List<string>() } : location.Discovery.ToDiscoverySettings(),
+                ThroughputUsage = location.ThroughputUsage,
+                Communities = location.Communities,
+                EnableTransactionalPolling = location.EnableTransactionalPolling,
+                UseTransactionalPollingResults = location.UseTransactionalPollingResults,
+                CaptureMibDeviceIps = location.CaptureMibDeviceIps,
+                EnableSnmp3 = location.EnableSnmp3,
+                UsmUsername = location.UsmUsername,
+                UsmPasswordHash = location.UsmPasswordHash,
+                UsmPasswordSalt = location.UsmPasswordSalt,
+                UsmAuthPasswordHash = location.UsmAuthPasswordHash,
+                UsmAuthPasswordSalt = location.UsmAuthPasswordSalt,
+                UsmPrivPasswordHash = location.UsmPrivPasswordHash,
+                UsmPrivPasswordSalt = location.UsmPrivPasswordSalt,
+                ContextName = location.ContextName,
+                SensitiveDataFilter = location.SensitiveDataFilter,
             });
             // IpRangeDto holds IPAddress, which DataContractSerializer on .NET cannot write, nor can
             // the agent's WCF client read it; the agent takes the ranges from /cloud/Settings.
