@@ -448,13 +448,13 @@ namespace Lextm.SharpSnmpLib
                 case Null _:
                     return new byte[] { 0x05, 0x00 };
                 case ObjectIdentifier oid:
-                    return Tlv(0x06, EncodeArcs(oid.Arcs));
+                    return Tlv((int)SnmpType.ObjectIdentifier, EncodeArcs(oid.Arcs));
                 case Unsigned32Data u:
                     return Unsigned((int)u.TypeCode, u.ToUInt32());
                 case Counter64 c:
-                    return Unsigned(0x46, c.ToUInt64());
+                    return Unsigned((int)SnmpType.Counter64, c.ToUInt64());
                 case IP ip:
-                    return Tlv(0x40, ip.Raw);
+                    return Tlv((int)SnmpType.IPAddress, ip.Raw);
                 case OtherData o:
                     return Tlv((int)o.TypeCode, o.Raw);
                 default:
@@ -570,23 +570,23 @@ namespace Lextm.SharpSnmpLib
             var content = node.Content();
             switch (node.Tag)
             {
-                case 0x02:
+                case (int)SnmpType.Integer32:
                     return new Integer32((int)node.ToLong());
-                case 0x04:
+                case (int)SnmpType.OctetString:
                     return new OctetString(content);
-                case 0x05:
+                case (int)SnmpType.Null:
                     return new Null();
-                case 0x06:
+                case (int)SnmpType.ObjectIdentifier:
                     return new ObjectIdentifier(DecodeArcs(content));
-                case 0x40:
+                case (int)SnmpType.IPAddress:
                     return new IP(content);
-                case 0x41:
+                case (int)SnmpType.Counter32:
                     return new Counter32((uint)ToUnsigned(content));
-                case 0x42:
+                case (int)SnmpType.Gauge32:
                     return new Gauge32((uint)ToUnsigned(content));
-                case 0x43:
+                case (int)SnmpType.TimeTicks:
                     return new TimeTicks((uint)ToUnsigned(content));
-                case 0x46:
+                case (int)SnmpType.Counter64:
                     return new Counter64(ToUnsigned(content));
                 default:
                     return new OtherData((SnmpType)node.Tag, content);

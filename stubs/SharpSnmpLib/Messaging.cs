@@ -536,7 +536,7 @@ namespace Lextm.SharpSnmpLib.Messaging
                 }
 
                 byte[] WithAuth(byte[] authParameters) => Ber.Seq(0x30,
-                    Ber.Int(3),
+                    Ber.Int((int)VersionCode.V3),
                     Ber.Seq(0x30, Ber.Int(messageId), Ber.Int(maxMessageSize), Ber.Octets(new[] { flags }), Ber.Int(3)),
                     Ber.Octets(Ber.Seq(0x30, Ber.Octets(engineId.Raw), Ber.Int(boots), Ber.Int(time), Ber.Octets((userName ?? OctetString.Empty).Raw),
                         Ber.Octets(authParameters), Ber.Octets(privParameters))),
