@@ -166,9 +166,9 @@ namespace AgentServer
             }
         }
 
-        public static object ToOidModel(ModelEntry m)
+        public static object ToOidModel(ModelEntry model)
         {
-            return new { m.ManufacturerId, m.FullModelKey, m.ModelName, m.SysObjectId, m.SysDescription, m.HrDeviceId, m.HrDeviceDescription };
+            return new { model.ManufacturerId, model.FullModelKey, model.ModelName, model.SysObjectId, model.SysDescription, model.HrDeviceId, model.HrDeviceDescription };
         }
 
         public string GetVersionFor(Guid locationId)
