@@ -29,8 +29,8 @@ namespace GartaRa.SnmpService.Manager
             if (!modelDescriptor.ManufacturerId.HasValue || string.IsNullOrEmpty(modelDescriptor.PrinterKey))
                 return;
 
-            var isModeRegistered = _registeredModels.Contains(modelDescriptor);
-            if (isModeRegistered)
+            var isModelRegistered = _registeredModels.Contains(modelDescriptor);
+            if (isModelRegistered)
                 return;
             
             await _modelsDirectoryApi.EnsureModelAvailable(modelDescriptor.ManufacturerId.Value, modelDescriptor.PrinterKey, new OidModelSaveRequest
