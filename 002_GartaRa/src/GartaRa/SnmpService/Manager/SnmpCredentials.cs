@@ -86,23 +86,23 @@ namespace GartaRa.SnmpService.Manager
         {
             var usmUsername = !string.IsNullOrWhiteSpace(environmentSettings.Settings.UsmUsername) ? environmentSettings.Settings.UsmUsername : locationSettings.UsmUsername;
             var privPasswordHash = locationSettings.UsmPrivPasswordHash;
-            var privSlat = locationSettings.UsmPrivPasswordSalt;
+            var privSalt = locationSettings.UsmPrivPasswordSalt;
             var authPasswordHash = locationSettings.UsmAuthPasswordHash;
-            var authSlat = locationSettings.UsmAuthPasswordSalt;
+            var authSalt = locationSettings.UsmAuthPasswordSalt;
 
             if (!string.IsNullOrEmpty(environmentSettings.Settings.UsmPrivPasswordHash) && !string.IsNullOrEmpty(environmentSettings.Settings.UsmPrivPasswordSalt))
             {
                 privPasswordHash = environmentSettings.Settings.UsmPrivPasswordHash;
-                privSlat = environmentSettings.Settings.UsmPrivPasswordSalt;
+                privSalt = environmentSettings.Settings.UsmPrivPasswordSalt;
             }
 
             if (!string.IsNullOrEmpty(environmentSettings.Settings.UsmAuthPasswordHash) && !string.IsNullOrEmpty(environmentSettings.Settings.UsmAuthPasswordSalt))
             {
                 authPasswordHash = environmentSettings.Settings.UsmAuthPasswordHash;
-                authSlat = environmentSettings.Settings.UsmAuthPasswordSalt;
+                authSalt = environmentSettings.Settings.UsmAuthPasswordSalt;
             }
 
-            return FindAuthMode(usmUsername, privPasswordHash, authPasswordHash, privSlat, authSlat, probableAuth, probablePriv);
+            return FindAuthMode(usmUsername, privPasswordHash, authPasswordHash, privSalt, authSalt, probableAuth, probablePriv);
         }
 
         /// <summary>
