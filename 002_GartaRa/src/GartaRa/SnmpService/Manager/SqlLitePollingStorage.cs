@@ -53,10 +53,10 @@ namespace GartaRa.SnmpService.Manager
                                     ORDER BY ID DESC";
 				bool isIP6 = ip.AddressFamily == AddressFamily.InterNetworkV6;
 				var paramIp = new SqliteParameter("@ipAddress", SqliteType.Blob, isIP6 ? 16 : 4){Value = ip.GetAddressBytes()};
-				var paramMurc = new SqliteParameter("@macAddress", SqliteType.Blob, 6){Value = (object)macData ?? DBNull.Value};
+				var paramMac = new SqliteParameter("@macAddress", SqliteType.Blob, 6){Value = (object)macData ?? DBNull.Value};
 
 				cmd.Parameters.Add(paramIp);
-				cmd.Parameters.Add(paramMurc);
+				cmd.Parameters.Add(paramMac);
 				using (var rdr = cmd.ExecuteReader())
 				{
 					if (!rdr.Read())
