@@ -372,9 +372,7 @@ namespace GartaRa.SnmpService.Manager
                 .Select(a => (byte)(a.Item1 ^ a.Item2 ^ hardcoded))
                 .ToArray();
 
-            string decryptedString = System.Text.Encoding.UTF8.GetString(decrypted);
-
-            return decryptedString;
+            return System.Text.Encoding.UTF8.GetString(decrypted);
         }
 
         /// <param name="password"></param>
