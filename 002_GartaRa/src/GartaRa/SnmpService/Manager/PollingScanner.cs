@@ -311,7 +311,7 @@ namespace GartaRa.SnmpService.Manager
             Log.Info("poll started");
             IPoll poll = null;
             Sample<long> oidRequests = new NumberSample(0L);
-            using (new ElapsedTimeProfiler(result => _profiler.Polling.Time.AddSample(new TimeSpanSample(result))))
+            using (new ElapsedTimeProfiler(span => _profiler.Polling.Time.AddSample(new TimeSpanSample(span))))
             {
                 try
                 {
@@ -364,29 +364,29 @@ namespace GartaRa.SnmpService.Manager
         /// </summary>
         private ThreadedTasklist GetThreadedTasksList()
         {
-            int NumberOfThreads;
+            int numberOfThreads;
 
             switch (_pollingConfiguration.GetThroughputUsage())
             {
                 case ThroughputUsage.Low:
-                    NumberOfThreads = 1;
+                    numberOfThreads = 1;
                     break;
                 case ThroughputUsage.Medium:
-                    NumberOfThreads = 4;
+                    numberOfThreads = 4;
                     break;
                 case ThroughputUsage.High:
-                    NumberOfThreads = 10;
+                    numberOfThreads = 10;
                     break;
                 case ThroughputUsage.VeryHigh:
-                    NumberOfThreads = 20;
+                    numberOfThreads = 20;
                     break;
                 default:
-                    NumberOfThreads = 10;
+                    numberOfThreads = 10;
                     break;
             }
 
-            Log.Debug($"Polling with {NumberOfThreads} threads");
-            return new ThreadedTasklist { NumThreads = NumberOfThreads };
+            Log.Debug($"Polling with {numberOfThreads} threads");
+            return new ThreadedTasklist { NumThreads = numberOfThreads };
         }
 
         private void TryAddProfilingData(IEnumerable<PrinterPolling> printersPolling, ref Sample<long> oidRequests)
