@@ -42,7 +42,7 @@ namespace GartaRa.SnmpService.Manager
             _task = Task.Factory.StartNew(MainLoop, _cancellation.Token, TaskCreationOptions.LongRunning);
         }
 
-        protected void MainLoop(object obj)
+        protected void MainLoop(object state)
         {
             try
             {
