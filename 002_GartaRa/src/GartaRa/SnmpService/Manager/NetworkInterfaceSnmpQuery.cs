@@ -106,20 +106,20 @@ namespace GartaRa.SnmpService.Manager
                         .Get(oid)
                         .MatchWith(macVariable =>
                                    {
-                                       PhysicalAddress tmp;
+                                       PhysicalAddress macAddress;
                                        // Only InvalidCastException is caught here. Other
                                        // exceptions from the channel propagate.
                                        try
                                        {
-                                           tmp = ((OctetString)macVariable.Data).ToPhysicalAddress();
+                                           macAddress = ((OctetString)macVariable.Data).ToPhysicalAddress();
                                        }
                                        catch (InvalidCastException)
                                        {
-                                           tmp = null;
+                                           macAddress = null;
                                        }
-                                       if (tmp != null)
+                                       if (macAddress != null)
                                        {
-                                           physicalAddress = tmp;
+                                           physicalAddress = macAddress;
                                        }
                                    });
                     if (physicalAddress != null)
