@@ -32,7 +32,7 @@ namespace GartaRa.SnmpService.Manager
             try
             {
                 var macAddresses = _networkInterfaceSnmpQuery.GetEthernetMacAddresses(snmpChannel);
-                result.AddRange(macAddresses.Select(s => Tuple.Create(s, "e")));
+                result.AddRange(macAddresses.Select(address => Tuple.Create(address, "e")));
             }
             catch
             {
