@@ -26,14 +26,14 @@ namespace GartaRa.SnmpService.Manager
             return string.Join(".", oid.ToNumerical());
         }
 
-        public static string ToNormalizedString(this OctetString s)
+        public static string ToNormalizedString(this OctetString octetString)
         {
-            if (s == null)
+            if (octetString == null)
             {
                 return null;
             }
 
-            string stringValue = s.ToString();
+            string stringValue = octetString.ToString();
 
             // parsing the string to ignore the zero that usually follows
             int charPos = stringValue.IndexOf('\0');

@@ -7,9 +7,9 @@ namespace GartaRa.SnmpService.Manager
         /// <summary>
         /// Each char above U+007F becomes one copy of replace; surrogate pairs become two.
         /// </summary>
-        public static string ToASCII(this string s, string replace)
+        public static string ToASCII(this string text, string replace)
         {
-            return Regex.Replace(s, @"[^\u0000-\u007F]", replace);
+            return Regex.Replace(text, @"[^\u0000-\u007F]", replace);
         }
     }
 }
