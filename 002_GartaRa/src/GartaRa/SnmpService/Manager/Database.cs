@@ -231,7 +231,7 @@ namespace GartaRa.SnmpService.Manager {
                 // Foreign keys are turned off so tables can be dropped in alphabetical order. With
                 // them on, dropping a parent does an implicit delete that can fail, for example on
                 // Discovery's RESTRICT.
-                cmd.CommandText = string.Format("PRAGMA foreign_keys = OFF;");
+                cmd.CommandText = "PRAGMA foreign_keys = OFF;";
                 cmd.ExecuteNonQuery();
                 foreach (var table in tables)
                 {

@@ -101,7 +101,7 @@ namespace GartaRa.SnmpService.Manager
 
                 // count(ID) returns a single row, which is 0 on an empty table.
                 return Convert.ToInt32(command.ExecuteScalar());
-            };
+            }
         }
 
         /// <summary>

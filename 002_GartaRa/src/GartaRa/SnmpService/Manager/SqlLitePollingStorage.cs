@@ -790,8 +790,7 @@ namespace GartaRa.SnmpService.Manager
 				cmd.Parameters.Add("@macAddress", SqliteType.Blob, 6).Value = printer.MacAddress.GetAddressBytes();
 				// The list is joined with single spaces, and MaterializePrinterPollResult splits
 				// on ' ', so an entry that contains a space would come back as several entries. An
-				// empty list is stored as "", and splitting "" yields one empty string, not an
-				// empty array.
+				// empty list is stored as "", which reads back as an empty array.
 				cmd.Parameters.Add("@macAddresses", SqliteType.Text, 2048).Value = String.Join(" ", printer.MacAddresses);
 				cmd.Parameters.Add("@firmware", SqliteType.Text, 255).Value = (object)printer.Firmware ?? DBNull.Value;
 
