@@ -179,27 +179,27 @@ namespace GartaRa.SnmpService.Manager
                 return true;
             }
 
-            IPrivacyProvider authPrivMd5Ne = CreateSnmp3PrivacyProvider(authPasswordOctetStr, privPasswordOctetStr, Snmp3AuthProtocol.MD5, Snmp3PrivProtocol.None);
-            if (TestAuth(authPrivMd5Ne, Username, LastResponseMessage))
+            IPrivacyProvider authPrivMd5None = CreateSnmp3PrivacyProvider(authPasswordOctetStr, privPasswordOctetStr, Snmp3AuthProtocol.MD5, Snmp3PrivProtocol.None);
+            if (TestAuth(authPrivMd5None, Username, LastResponseMessage))
             {
-                Privacy = authPrivMd5Ne;
+                Privacy = authPrivMd5None;
                 Snmp3Auth = Snmp3AuthProtocol.MD5;
                 Snmp3Priv = Snmp3PrivProtocol.None;
                 return true;
             }
-            IPrivacyProvider authPrivSha1Ne = CreateSnmp3PrivacyProvider(authPasswordOctetStr, privPasswordOctetStr, Snmp3AuthProtocol.SHA1, Snmp3PrivProtocol.None);
-            if (TestAuth(authPrivSha1Ne, Username, LastResponseMessage))
+            IPrivacyProvider authPrivSha1None = CreateSnmp3PrivacyProvider(authPasswordOctetStr, privPasswordOctetStr, Snmp3AuthProtocol.SHA1, Snmp3PrivProtocol.None);
+            if (TestAuth(authPrivSha1None, Username, LastResponseMessage))
             {
-                Privacy = authPrivSha1Ne;
+                Privacy = authPrivSha1None;
                 Snmp3Auth = Snmp3AuthProtocol.SHA1;
                 Snmp3Priv = Snmp3PrivProtocol.None;
                 return true;
             }
 
-            IPrivacyProvider authPrivNoNe = CreateSnmp3PrivacyProvider(authPasswordOctetStr, privPasswordOctetStr, Snmp3AuthProtocol.No, Snmp3PrivProtocol.None);
-            if (TestAuth(authPrivNoNe, Username, LastResponseMessage))
+            IPrivacyProvider authPrivNoNone = CreateSnmp3PrivacyProvider(authPasswordOctetStr, privPasswordOctetStr, Snmp3AuthProtocol.No, Snmp3PrivProtocol.None);
+            if (TestAuth(authPrivNoNone, Username, LastResponseMessage))
             {
-                Privacy = authPrivNoNe;
+                Privacy = authPrivNoNone;
                 Snmp3Auth = Snmp3AuthProtocol.No;
                 Snmp3Priv = Snmp3PrivProtocol.None;
                 return true;
