@@ -220,9 +220,9 @@ namespace Lextm.SharpSnmpLib.Messaging
             Wire = wire;
         }
 
-        public ReportMessage(VersionCode version, Header header, SecurityParameters parameters, Scope scope, IPrivacyProvider privacy, byte[] length)
+        public ReportMessage(VersionCode version, Header header, SecurityParameters parameters, Scope scope, IPrivacyProvider privacy, byte[] bytes)
         {
-            Wire = new Wire { Version = version, Header = header, Parameters = parameters, Scope = scope, Privacy = privacy, Bytes = length };
+            Wire = new Wire { Version = version, Header = header, Parameters = parameters, Scope = scope, Privacy = privacy, Bytes = bytes };
         }
 
         public override string ToString() => $"ReportMessage {string.Join(", ", this.Pdu().Variables)}";
