@@ -115,13 +115,13 @@ namespace GartaRa.SnmpService.TransactionalPolling
 
                 Log.Debug($"{_ip}:{_port} -> Received [{response.FormatVariables()}]");
 
-                var msg_error = response.Pdu().ErrorStatus.ToErrorCode();
+                var errorCode = response.Pdu().ErrorStatus.ToErrorCode();
                 // A non-zero error status throws, so that response is counted in the statistics
                 // but not added to _result.
-                if (msg_error != ErrorCode.NoError)
+                if (errorCode != ErrorCode.NoError)
                 {
                     throw new SnmpException(
-                        $"SNMP Query for {response.FormatVariables()} returned error: {msg_error}");
+                        $"SNMP Query for {response.FormatVariables()} returned error: {errorCode}");
                 }
             }
             finally
@@ -168,10 +168,10 @@ namespace GartaRa.SnmpService.TransactionalPolling
 
                 Log.Debug($"{_ip}:{_port} -> Received [{response.FormatVariables()}]");
 
-                var msg_error = response.Pdu().ErrorStatus.ToErrorCode();
-                if (msg_error != ErrorCode.NoError)
+                var errorCode = response.Pdu().ErrorStatus.ToErrorCode();
+                if (errorCode != ErrorCode.NoError)
                 {
-                    throw new SnmpException($"SNMP Query for {variablesToGet.FormatVariables()} returned error: {msg_error}");
+                    throw new SnmpException($"SNMP Query for {variablesToGet.FormatVariables()} returned error: {errorCode}");
                 }
             }
             finally
