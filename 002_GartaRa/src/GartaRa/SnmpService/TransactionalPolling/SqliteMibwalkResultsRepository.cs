@@ -50,17 +50,17 @@ namespace GartaRa.SnmpService.TransactionalPolling
             {
                 cmd.CommandText = "SELECT * FROM MibwalkResults WHERE pollID = @pollID";
                 cmd.Parameters.Add("@pollID", SqliteType.Integer).Value = pollId;
-                var ret = new List<_valrevel.SnmpReportDto.MibReportDto>();
+                var reports = new List<_valrevel.SnmpReportDto.MibReportDto>();
                 using (var rdr = cmd.ExecuteReader())
                 {
                     while (rdr.Read())
                     {
-                        var printer = MaterializeMibwalkResult(rdr);
-                        ret.Add(printer);
+                        var report = MaterializeMibwalkResult(rdr);
+                        reports.Add(report);
                     }
                 }
 
-                return ret;
+                return reports;
             }
         }
 
