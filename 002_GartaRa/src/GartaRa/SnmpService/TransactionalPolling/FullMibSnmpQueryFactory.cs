@@ -12,18 +12,18 @@ namespace GartaRa.SnmpService.TransactionalPolling
     /// </summary>
     public class FullMibSnmpQueryFactory : ISnmpQueryFactory
     {
-        private readonly Dictionary<Tuple<IPAddress, string, int, VersionCode>, FullMibSnmpQuery> _dict = new Dictionary<Tuple<IPAddress, string, int, VersionCode>, FullMibSnmpQuery>();
+        private readonly Dictionary<Tuple<IPAddress, string, int, VersionCode>, FullMibSnmpQuery> _queries = new Dictionary<Tuple<IPAddress, string, int, VersionCode>, FullMibSnmpQuery>();
 
         public void Init(SnmpCredentials printerCredentials, int timeout = 32000, int globalTimeout = 900000, string root = "1.3.6.1")
         {
             // Address, community, port and version together form the key. A change in any of them
             // is a separate device entry.
             var key = Tuple.Create(printerCredentials.IpAddress, printerCredentials.Community, printerCredentials.Port, printerCredentials.SnmpVersion);
-            if (!_dict.ContainsKey(key))
+            if (!_queries.ContainsKey(key))
             {
                 // The constructor does the whole walk synchronously, so Init can block up to
                 // globalTimeout (900000 ms = 15 min by default).
-                _dict[key] = new FullMibSnmpQuery(new IPEndPoint(printerCredentials.IpAddress, printerCredentials.Port), printerCredentials.Community, timeout, printerCredentials.SnmpVersion, globalTimeout, printerCredentials, root);
+                _queries[key] = new FullMibSnmpQuery(new IPEndPoint(printerCredentials.IpAddress, printerCredentials.Port), printerCredentials.Community, timeout, printerCredentials.SnmpVersion, globalTimeout, printerCredentials, root);
             }
             else
             {
@@ -38,12 +38,12 @@ namespace GartaRa.SnmpService.TransactionalPolling
         public ISnmpQuery Create(SnmpCredentials printerCredentials, int timeout = 32000)
         {
             var key = Tuple.Create(printerCredentials.IpAddress, printerCredentials.Community, printerCredentials.Port, printerCredentials.SnmpVersion);
-            if (!_dict.ContainsKey(key))
+            if (!_queries.ContainsKey(key))
             {
                 throw new InvalidOperationException("Not initialized");
             }
 
-            return _dict[key];
+            return _queries[key];
         }
     }
 }
