@@ -183,14 +183,14 @@ namespace GartaRa.SnmpService.TransactionalPolling
                 result.PrinterKey = modelDescriptor.PrinterKey;
                 result.Model = modelDescriptor.ModelName;
 
-                var fullMibRecordingSnmpQueryFactory = new FullMibSnmpQueryFactory();
+                var fullMibSnmpQueryFactory = new FullMibSnmpQueryFactory();
 
                 // 32000 is the same per-attempt timeout in milliseconds used when creating the
                 // query.
-                fullMibRecordingSnmpQueryFactory.Init(printerCredentials, 32000, 900000, root);
+                fullMibSnmpQueryFactory.Init(printerCredentials, 32000, 900000, root);
 
                 // Perform the query
-                var query = fullMibRecordingSnmpQueryFactory.Create(printerCredentials, 32000);
+                var query = fullMibSnmpQueryFactory.Create(printerCredentials, 32000);
 
                 // Read before the walk. A non-null value forces IsSuccess to false even when
                 // Update succeeds, and because it is set on the result it triggers the fallback in
@@ -200,7 +200,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
                 // The walk fills Data, and Update below then queries through the same factory.
                 data = query.QueryList(new ObjectIdentifier(root));
 
-                var pollPrinterQuery = new PollPrinterQuery(fullMibRecordingSnmpQueryFactory, events, pollTable, vendors, macAddressResolver, snmpChannelFactory);
+                var pollPrinterQuery = new PollPrinterQuery(fullMibSnmpQueryFactory, events, pollTable, vendors, macAddressResolver, snmpChannelFactory);
 
                 meterUpdated = pollPrinterQuery.Update(result, printerCredentials);
 
