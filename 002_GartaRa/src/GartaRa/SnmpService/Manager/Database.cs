@@ -240,7 +240,7 @@ namespace GartaRa.SnmpService.Manager {
                     cmd.CommandText = "DROP TABLE \"" + table.Replace("\"", "\"\"") + "\"";
                     cmd.ExecuteNonQuery();
                 }
-                cmd.CommandText = $@"PRAGMA foreign_keys = OFF;
+                cmd.CommandText = @"PRAGMA foreign_keys = OFF;
 
 BEGIN;
 

@@ -63,7 +63,7 @@ namespace GartaRa.SnmpService.TransactionalPolling
                     // PrinterPollResult stay those of the full walk.
                     if (!result.IsSuccess && result.Exception != null)
                     {
-                        Log.Warn($"Full mibwalk failed. Querying fallback result.", result.Exception);
+                        Log.Warn("Full mibwalk failed. Querying fallback result.", result.Exception);
 
                         var fallbackResult = PollOidTaskMibwalk(poll, printer, modelDescriptor, events, pollTable, vendors, macAddressResolver, printerCredentials);
                         result.Data.AddRange(fallbackResult.Data);
