@@ -70,19 +70,19 @@ namespace GartaRa.SnmpService.Manager.Polling
             Log.Debug($"Querying list {_ip} {oid}");
             var result = new List<ISnmpMessage>();
             var next = true;
-            var requestOid = new Variable(oid);
+            var requestVariable = new Variable(oid);
             do
             {
-                var response = GetNext(requestOid);
-                var resultOid = response.Pdu().Variables[0];
+                var response = GetNext(requestVariable);
+                var resultVariable = response.Pdu().Variables[0];
                 // The requested OID itself counts as inside the subtree, because IsEqualOrChildOf
                 // accepts equality; a reply that repeats the requested OID (end of the MIB view)
                 // ends the walk.
-                next = resultOid.Id.IsEqualOrChildOf(oid) && resultOid.Id != requestOid.Id;
+                next = resultVariable.Id.IsEqualOrChildOf(oid) && resultVariable.Id != requestVariable.Id;
                 if (next)
                 {
                     result.Add(response);
-                    requestOid = resultOid;
+                    requestVariable = resultVariable;
                 }
             }
             while (next);
