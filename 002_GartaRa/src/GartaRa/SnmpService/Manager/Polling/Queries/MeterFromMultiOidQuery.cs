@@ -346,7 +346,7 @@ public class MeterFromMultiOidQuery : IPollQuery
     public bool Update(PrinterPollResult printer, SnmpCredentials printerCredentials)
     {
         // Built once, before the try, so the outer catch can still name the addresses.
-        var oids = OidsToString();
+        var oidsText = OidsToString();
 
         try
         {
@@ -357,7 +357,7 @@ public class MeterFromMultiOidQuery : IPollQuery
                 // goes on, so a bad pattern or a null model never causes a skip.
                 if (!ModelMatcherPasses(printer))
                 {
-                    _eventLog.EventWarning(Name, Type, oids, $"Model {printer.Model} does not match {ModelMatcher}, skipped");
+                    _eventLog.EventWarning(Name, Type, oidsText, $"Model {printer.Model} does not match {ModelMatcher}, skipped");
                     // Returns false only when a non-blank model fails the pattern. A blank or
                     // whitespace model that fails still returns true, and no meter is touched.
                     return String.IsNullOrWhiteSpace(printer.Model);
@@ -365,7 +365,7 @@ public class MeterFromMultiOidQuery : IPollQuery
             }
             catch (Exception e)
             {
-                _eventLog.EventError(Name, Type, oids, $"Error in matcher: {e.Message}");
+                _eventLog.EventError(Name, Type, oidsText, $"Error in matcher: {e.Message}");
             }
             
             var variables = new StringBuilder();
@@ -389,7 +389,7 @@ public class MeterFromMultiOidQuery : IPollQuery
                     // in step with the meter. For an unsupported meter the setter does nothing,
                     // but the value is still counted here.
                     sum += ReadNumber(message);
-                    _eventLog.EventSuccess(Name, Type, oids, $"Single query successfull, value: {message.FormatVariables(";")}");
+                    _eventLog.EventSuccess(Name, Type, oidsText, $"Single query successfull, value: {message.FormatVariables(";")}");
                 }
                 catch (Exception e)
                 {
@@ -403,20 +403,20 @@ public class MeterFromMultiOidQuery : IPollQuery
             }
 
             var logMessage = $"Querying multi OIDs value has finished: {this}, values sum: {sum} variables:" +
-                             $"[{variables}] oids:[{oids}]";
+                             $"[{variables}] oids:[{oidsText}]";
             
             Log.Info(logMessage);
             // Recorded as a success whatever the individual results were; the per-address warnings
             // above show which ones failed.
-            _eventLog.EventSuccess(Name, Type, oids, logMessage);
+            _eventLog.EventSuccess(Name, Type, oidsText, logMessage);
             return true;
         }
         catch (Exception e)
         {
             // Reached only by failures outside the per-address handling, such as from logging or
             // the event log. These are recorded and rethrown with the original stack.
-            Log.LogException($"Error querying oids: {this} oids: {oids}", e);
-            _eventLog.EventError(Name, Type, oids, $"Error querying oid: {e.Message}");
+            Log.LogException($"Error querying oids: {this} oids: {oidsText}", e);
+            _eventLog.EventError(Name, Type, oidsText, $"Error querying oid: {e.Message}");
             throw;
         }
     }
