@@ -18,9 +18,9 @@ namespace GartaRa.SnmpService.Manager.Polling
                 throw new ArgumentException(value + " is not valid mac address");
             
             // Each even position starts a two-digit byte, so 12 digits yield 6 bytes.
-            return filtered.Select((c, i) => new { c = filtered.Substring(i), i })
-                .Where(c => c.i % 2 == 0)
-                .Select(c => Convert.ToByte(c.c.Substring(0, 2), 16))
+            return filtered.Select((c, i) => new { rest = filtered.Substring(i), i })
+                .Where(pair => pair.i % 2 == 0)
+                .Select(pair => Convert.ToByte(pair.rest.Substring(0, 2), 16))
                 .ToArray();
         }
     }
