@@ -23,7 +23,7 @@ namespace GartaRa.SnmpService.Manager
             // Throws InvalidCastException for any data that is not Integer32.
             int type = ((Integer32)data).ToInt32();
             // IANAifType 6 is ethernetCsmacd and 7 is iso88023Csmacd.
-            return type == 6 || type == 7;
+            return type == (int)NetworkInterfaceType.EthernetCsmacd || type == (int)NetworkInterfaceType.Iso88023Csmacd;
         }
 
         private Maybe<PhysicalAddress> ToPhysicalAddress(ISnmpData data)
