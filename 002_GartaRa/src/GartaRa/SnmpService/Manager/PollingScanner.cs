@@ -165,7 +165,7 @@ namespace GartaRa.SnmpService.Manager
                         // =================================
                         // GET Printer Configuration
                         // =================================
-                        if (printer.SnmpVersion == 3)
+                        if (printer.SnmpVersion == (int)VersionCode.V3)
                         {
                             reportMessage = Messenger
                                 .GetNextDiscovery(SnmpType.GetRequestPdu)
