@@ -332,7 +332,7 @@ namespace GartaRa.SnmpService.Manager
 
                     poll = _pollFactory.CreatePoll();
 
-                    Tasklist tasklist = new(){WorkObjects = printersPolling, OnItemArrived = o => RunPollingAsync(poll, (PrinterPolling)o)};
+                    Tasklist tasklist = new(){WorkObjects = printersPolling, OnItemArrived = workItem => RunPollingAsync(poll, (PrinterPolling)workItem)};
                     ThreadedTasklist threadedTasksList = GetThreadedTasksList();
                     threadedTasksList.RunWork(tasklist);
                     // Blocks until every device is done or the token is cancelled.
