@@ -42,15 +42,15 @@ namespace GartaRa.SnmpService
         /// the failure. For example, a failure at 10:00 with the next slot at 18:00 gives a retry
         /// at 12:00. With the next slot at 11:00, the retry is at 11:00.
         /// </summary>
-        private DateTime GetRepeatTimeForFailedReport(DateTime value)
+        private DateTime GetRepeatTimeForFailedReport(DateTime lastFailedReportAt)
         {
             DateTime nextReportAt;
 
-            DateTime? nextPossibleReportAt = _scheduleTimeCalculator.GetNextTime(_reportingSettings, value);
+            DateTime? nextPossibleReportAt = _scheduleTimeCalculator.GetNextTime(_reportingSettings, lastFailedReportAt);
             nextReportAt = nextPossibleReportAt ?? DateTime.MaxValue;
-            if (nextReportAt > value.AddHours(2))
+            if (nextReportAt > lastFailedReportAt.AddHours(2))
             {
-                nextReportAt = value.AddHours(2);
+                nextReportAt = lastFailedReportAt.AddHours(2);
             }
 
             return nextReportAt;
