@@ -146,7 +146,7 @@ namespace GartaRa.SnmpService
 
                 // Guids are sent as strings. Timestamp.FromDateTime throws for DateTime values
                 // whose Kind is not Utc, and that exception turns into a failed send.
-                var rep = new Report
+                var grpcReport = new Report
                 {
                     Id = report.Id.ToString(),
                     Mibs =
@@ -194,22 +194,22 @@ namespace GartaRa.SnmpService
                 // as false.
                 if (report.IsStandalone.HasValue)
                 {
-                    rep.IsStandalone = report.IsStandalone.Value;
+                    grpcReport.IsStandalone = report.IsStandalone.Value;
                 }
 
                 if (report.AutoUpdateEnabled.HasValue)
                 {
-                    rep.AutoUpdateEnabled = report.AutoUpdateEnabled.Value;
+                    grpcReport.AutoUpdateEnabled = report.AutoUpdateEnabled.Value;
                 }
 
                 if (report.UseSSL.HasValue)
                 {
-                    rep.UseSSL = report.UseSSL.Value;
+                    grpcReport.UseSSL = report.UseSSL.Value;
                 }
 
                 // The gRPC push comes first. If it throws, the config service upload is skipped
                 // and the poll stays unsent.
-                client.PushReport(rep);
+                client.PushReport(grpcReport);
                 _agentConfigService.UploadLocationDtoReport(_locationId, report);
             }
         }
