@@ -414,7 +414,7 @@ namespace Lextm.SharpSnmpLib
             }
             while (!((value == 0 && (bytes[0] & 0x80) == 0) || (value == -1 && (bytes[0] & 0x80) != 0)));
 
-            return Tlv(0x02, bytes.ToArray());
+            return Tlv((int)SnmpType.Integer32, bytes.ToArray());
         }
 
         internal static byte[] Unsigned(int tag, ulong value)
@@ -435,7 +435,7 @@ namespace Lextm.SharpSnmpLib
             return Tlv(tag, bytes.ToArray());
         }
 
-        internal static byte[] Octets(byte[] raw) => Tlv(0x04, raw);
+        internal static byte[] Octets(byte[] raw) => Tlv((int)SnmpType.OctetString, raw);
 
         internal static byte[] Encode(ISnmpData data)
         {
@@ -446,7 +446,7 @@ namespace Lextm.SharpSnmpLib
                 case OctetString s:
                     return Octets(s.Raw);
                 case Null _:
-                    return new byte[] { 0x05, 0x00 };
+                    return new byte[] { (byte)SnmpType.Null, 0x00 };
                 case ObjectIdentifier oid:
                     return Tlv((int)SnmpType.ObjectIdentifier, EncodeArcs(oid.Arcs));
                 case Unsigned32Data u:
@@ -516,7 +516,7 @@ namespace Lextm.SharpSnmpLib
 
             internal long ToLong()
             {
-                if (Tag != 0x02 || Length < 1 || Length > 8)
+                if (Tag != (int)SnmpType.Integer32 || Length < 1 || Length > 8)
                 {
                     throw new SnmpException("Invalid INTEGER.");
                 }
