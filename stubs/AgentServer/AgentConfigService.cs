@@ -140,27 +140,27 @@ namespace AgentServer
 
         private static string Response(string operation)
         {
-            return Envelope(w => w.WriteElementString(operation + "Response", ContractNs, null));
+            return Envelope(writer => writer.WriteElementString(operation + "Response", ContractNs, null));
         }
 
         private static string Response<T>(string operation, T result)
         {
-            return Envelope(w =>
+            return Envelope(writer =>
             {
-                w.WriteStartElement(operation + "Response", ContractNs);
-                new DataContractSerializer(typeof(T), operation + "Result", ContractNs).WriteObject(w, result);
-                w.WriteEndElement();
+                writer.WriteStartElement(operation + "Response", ContractNs);
+                new DataContractSerializer(typeof(T), operation + "Result", ContractNs).WriteObject(writer, result);
+                writer.WriteEndElement();
             });
         }
 
         private static string Fault(string message)
         {
-            return Envelope(w =>
+            return Envelope(writer =>
             {
-                w.WriteStartElement("s", "Fault", SoapNs);
-                w.WriteElementString("faultcode", "s:Server");
-                w.WriteElementString("faultstring", message);
-                w.WriteEndElement();
+                writer.WriteStartElement("s", "Fault", SoapNs);
+                writer.WriteElementString("faultcode", "s:Server");
+                writer.WriteElementString("faultstring", message);
+                writer.WriteEndElement();
             });
         }
 
