@@ -54,7 +54,7 @@ namespace AgentServer
 
         public LocationJson FindLocation(Guid id)
         {
-            return Read<List<LocationJson>>("locations.json").FirstOrDefault(l => l.Identifier == id);
+            return Read<List<LocationJson>>("locations.json").FirstOrDefault(location => location.Identifier == id);
         }
 
         /// <summary>
