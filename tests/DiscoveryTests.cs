@@ -187,7 +187,7 @@ namespace GartaRa.Tests
                 var modelsRegistry = new ModelsRegistry(new ModelsDirectoryApiMirroringClient(
                     () => HttpModelsDirectoryApi.Create(SystemSettings.ModelsDirectoryApiEndpoint, proxy),
                     () => HttpModelsDirectoryApi.Create(SystemSettings.GetAgentServerApiEndpoint(false) + "modelsDirectory/", proxy)));
-                _factory = new DiscoverySchedulerFactory(l => new DiscoveryConfiguration(l, true, new PeriodicScheduleTimeCalculator()), new DefaultDiscoveryFactory(_database), Storage, Profiler, _agentStatus, modelsRegistry, environmentSettings);
+                _factory = new DiscoverySchedulerFactory(location => new DiscoveryConfiguration(location, true, new PeriodicScheduleTimeCalculator()), new DefaultDiscoveryFactory(_database), Storage, Profiler, _agentStatus, modelsRegistry, environmentSettings);
                 // The location as ConfigManager fetches it.
                 Location = new CloudMibwalkApi(SystemSettings.GetCloudMibwalkApiUrl(false).ToString(), proxy).GetLocationSettings(StandIns.LocationId);
             }

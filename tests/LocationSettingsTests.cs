@@ -114,7 +114,7 @@ namespace GartaRa.Tests
             {
                 _standIns.EditData("locations.json", "\"PeriodMin\": 4", "\"PeriodMin\": 3");
             }
-            Assert.Equal(new[] { 3, 4 }, handler.Locations.ConvertAll(l => l.Pooling.PeriodMin));
+            Assert.Equal(new[] { 3, 4 }, handler.Locations.ConvertAll(location => location.Pooling.PeriodMin));
 
             // The server answers 404: the held settings stay and are reported as cached.
             Fetch(manager, Guid.NewGuid());

@@ -68,7 +68,7 @@ namespace GartaRa.Tests
             var modelsRegistry = new ModelsRegistry(new ModelsDirectoryApiMirroringClient(
                 () => HttpModelsDirectoryApi.Create(SystemSettings.ModelsDirectoryApiEndpoint, proxy),
                 () => HttpModelsDirectoryApi.Create(SystemSettings.GetAgentServerApiEndpoint(false) + "modelsDirectory/", proxy)));
-            var factory = new PollingScannerFactory(l => new PollingConfiguration(l, new CorrectlyClosingWcfAgentConfigServiceClient(() => false), true, new PeriodicScheduleTimeCalculator()),
+            var factory = new PollingScannerFactory(location => new PollingConfiguration(location, new CorrectlyClosingWcfAgentConfigServiceClient(() => false), true, new PeriodicScheduleTimeCalculator()),
                 pollingStorage, discoveriesStorage, new DefaultPollFactory(database), profiler,
                 () => new CachingPollTableSource(new ProfilingPollTableSource(profiler, new WcfPollTableSource(new CorrectlyClosingWcfAgentConfigServiceClient(() => false))), SystemSettings.GetPollTableCacheDuration()),
                 agentStatus, modelsRegistry, "1.0.0.0", environmentSettings, mibwalkResultsRepository);
@@ -224,7 +224,7 @@ namespace GartaRa.Tests
                 Assert.Equal(run.PollId, captured.PollId);
                 Assert.Equal("SIC0001234", captured.SerialNumber);
                 // Every OID of the printer's data file, walked from 1.3.6.1 to the end of its MIB.
-                var fileOids = File.ReadAllLines(Path.Combine(StandIns.Root, "stubs/printers/colour/public.snmprec")).Select(l => l.Split('|')[0]);
+                var fileOids = File.ReadAllLines(Path.Combine(StandIns.Root, "stubs/printers/colour/public.snmprec")).Select(line => line.Split('|')[0]);
                 Assert.Equal(fileOids.OrderBy(o => o), captured.Mib.Select(v => v.Oid).OrderBy(o => o));
                 Assert.Equal("48213", captured.Mib.Single(v => v.Oid == "1.3.6.1.2.1.43.10.2.1.4.1.1").Value);
                 // In transactional polling the reading goes to the MIB results only.
