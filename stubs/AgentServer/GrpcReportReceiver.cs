@@ -1,6 +1,6 @@
 // Part of the agent server stand-in (see Program.cs): the gRPC receiver of CloudMibwalk.PushReport
 // (unary, h2c). It speaks the gRPC framing itself and reads the Report message through the
-// descriptor the agent carries (002_GartaRa/src/ReportReflection.cs: report.proto, no package), so
+// descriptor the agent carries (SnmpReportDto/ReportReflection.cs: report.proto, no package), so
 // it needs no generated code. Each report is saved as JSON; the answer is a HelloReply.
 using System;
 using System.IO;

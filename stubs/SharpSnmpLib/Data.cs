@@ -1,4 +1,4 @@
-// Replaces the Lextm.SharpSnmpLib package. Written from this project's callers (002_GartaRa) and the
+// Replaces the Lextm.SharpSnmpLib package. Written from this project's callers (GartaRa) and the
 // SNMP standards only (X.690 BER, RFC 2578, RFC 3412, RFC 3414, RFC 3416, RFC 3826), not from that
 // library; it holds only the types and members the agent calls.
 using System;

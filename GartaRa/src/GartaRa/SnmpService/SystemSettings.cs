@@ -4,7 +4,7 @@ namespace GartaRa.SnmpService
 {
     /// <summary>
     /// The agent's process-wide settings, read from the application settings file
-    /// (GartaRa.dll.config, shipped as 002_GartaRa/App.config). A key that is absent falls back
+    /// (GartaRa.dll.config, shipped as GartaRa/App.config). A key that is absent falls back
     /// to the default given here. The per-install settings (location, UseSSL, proxy, ...) live in
     /// the file at ConfigurationFilePath instead.
     /// </summary>
